@@ -1,0 +1,1 @@
+namespace Infragistics { internal static class Placeholder { } }
