@@ -1,6 +1,5 @@
 using System;
 using Infragistics;
-using Infragistics.Documents.Text;
 
 namespace Infragistics.Controls.Editors
 {

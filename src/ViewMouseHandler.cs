@@ -6,8 +6,6 @@ using System.Linq;
 using Infragistics.Controls.Primitives;
 using Infragistics.Documents;
 using Infragistics.Documents.Parsing;
-using Infragistics.Documents.Text;
-using Infragistics.Documents.Utilities;
 
 #endregion // Using
 
@@ -185,7 +183,7 @@ namespace Infragistics.Controls.Editors
 					// Move the caret to the clicked location.
 					SnapshotPoint endOfSelection = view.SnapshotPointFromScreenPoint( this._mouseDownPointInTextAreaCoordinates );
 					view.SelectionManager.SelectionEnd = endOfSelection;
-					view.Caret.SetSnapshotPoint( endOfSelection );
+					view.Caret.SetSnapshotPoint( endOfSelection, false );
 					return;
 				}
 				/* Normal Ctrl+Click */

@@ -1669,7 +1669,7 @@ namespace Infragistics.Controls.Editors
                         if (this.SelectionLength > 0)
                             this.CancelCurrentSelection(true/*preserveCaretPosition*/);
 
-                        caret.Move(nextLocation.Line - caret.TextLocation.Line, nextLocation.Character - caret.TextLocation.Character);
+                        caret.Move(nextLocation.Line - caret.TextLocation.Line, nextLocation.Character - caret.TextLocation.Character, false, true);
                     }
                     else
                     {

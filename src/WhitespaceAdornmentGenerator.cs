@@ -214,7 +214,7 @@ namespace Infragistics.Controls.Editors
 			if ( false == _adornmentsInitialized )
 				return;
 
-			if ( this._documentView.SyntaxEditor.WhitespaceIndicatorVisibility != WhitespaceIndicatorVisibility.Visible )
+			if ( this._documentView.SyntaxEditor.WhitespaceIndicatorVisibility != Visibility.Visible )
 			{
 				// If we're currently in the middle of dealing with a buffered layout changed then
 				// stop the timer and reset the reference to null.
@@ -337,7 +337,7 @@ namespace Infragistics.Controls.Editors
 
 			if ( null != DocumentView && null != DocumentView.Document )
 			{
-				if ( _documentView.SyntaxEditor.WhitespaceIndicatorVisibility != WhitespaceIndicatorVisibility.Visible )
+				if ( _documentView.SyntaxEditor.WhitespaceIndicatorVisibility != Visibility.Visible )
 				{
 					this.RemoveAdornmentsAndClearCache( );
 					return;

@@ -10,7 +10,6 @@ using Infragistics.Documents.Tagging;
 using Infragistics.Windows.Ime;
 using Infragistics.Documents;
 using Infragistics.Documents.Parsing;
-using Infragistics.Windows.Helpers;
 using Infragistics.Controls.Editors.Primitives;
 
 namespace Infragistics.Controls.Editors

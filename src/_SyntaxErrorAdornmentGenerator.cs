@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Infragistics.Windows.Helpers;
 using Infragistics.Documents.Parsing;
 using Infragistics.Documents;
 using Infragistics.Documents.Tagging;

@@ -76,7 +76,7 @@ namespace Infragistics.Controls.Editors.Primitives
 					editorDocumentView.Presenter.Focus();
 					Keyboard.Focus(editorDocumentView.Presenter);
 
-					editorDocumentView.MouseHandler.OnMouseLeftButtonDown(e, isMarginArea: true);
+					editorDocumentView.MouseHandler.OnMouseLeftButtonDown(e, mouseDownOriginatedInLineNumberMargin: true);
 					e.Handled = true;
 				}
 			}

@@ -1,4 +1,3 @@
-using Infragistics.Documents.Text;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,1 +1,0 @@
-namespace Infragistics { internal static class Placeholder { } }

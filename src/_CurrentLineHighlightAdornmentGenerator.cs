@@ -1,0 +1,137 @@
+using System;
+using System.ComponentModel;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Shapes;
+using Infragistics.Windows.Internal;
+
+namespace Infragistics.Controls.Editors
+{
+	/// <summary>
+	/// Draws a rectangle behind the line that holds the caret when <see cref="XamSyntaxEditor.CurrentLineHighlightVisibility"/> is Visible.
+	/// </summary>
+	internal class CurrentLineHighlightAdornmentGenerator : SyntaxEditorAdornmentGeneratorBase
+	{
+		#region Member Variables
+
+		private static readonly Brush HighlightBrush = CreateHighlightBrush();
+
+		private EditorDocumentView _documentView;
+		private PropertyValueTracker _visibilityTracker;
+		private Rectangle _highlight;
+		private AdornmentInfo _adornmentInfo;
+
+		#endregion //Member Variables
+
+		#region Constructor
+
+		internal CurrentLineHighlightAdornmentGenerator(EditorDocumentView documentView)
+			: base(documentView, AdornmentLayerInfo.TextBackground)
+		{
+			_documentView = documentView;
+			_documentView.LayoutChanged += this.OnLayoutChanged;
+			_documentView.Caret.PropertyChanged += this.OnCaretPropertyChanged;
+			_visibilityTracker = new PropertyValueTracker(documentView.SyntaxEditor,
+				DependencyPropertyUtilities.GetName(XamSyntaxEditor.CurrentLineHighlightVisibilityProperty),
+				this.UpdateHighlight);
+
+			this.UpdateHighlight();
+		}
+
+		#endregion //Constructor
+
+		#region Base Class Overrides
+
+		protected internal override void OnRefreshAdornments()
+		{
+			this.UpdateHighlight();
+		}
+
+		protected internal override void OnTextAreaInitialized()
+		{
+			base.OnTextAreaInitialized();
+			this.UpdateHighlight();
+		}
+
+		protected internal override void OnUnloaded()
+		{
+			_documentView.LayoutChanged -= this.OnLayoutChanged;
+			_documentView.Caret.PropertyChanged -= this.OnCaretPropertyChanged;
+			_documentView = null;
+			_visibilityTracker = null;
+			this.RemoveHighlight();
+		}
+
+		#endregion //Base Class Overrides
+
+		#region Methods
+
+		private static Brush CreateHighlightBrush()
+		{
+			Brush brush = new SolidColorBrush(Color.FromArgb(0x30, 0xA0, 0xA0, 0xA0));
+			brush.Freeze();
+			return brush;
+		}
+
+		private void OnCaretPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "TextLocation")
+				this.UpdateHighlight();
+		}
+
+		private void OnLayoutChanged(object sender, DocumentViewLayoutChangedEventArgs e)
+		{
+			this.UpdateHighlight();
+		}
+
+		private void RemoveHighlight()
+		{
+			if (_adornmentInfo != null)
+			{
+				this.AdornmentLayer.RemoveAdornment(_adornmentInfo);
+				_adornmentInfo = null;
+				_highlight = null;
+			}
+		}
+
+		private void UpdateHighlight()
+		{
+			if (_documentView == null || this.AdornmentLayer == null)
+				return;
+
+			DocumentViewLine line = null;
+			if (_documentView.SyntaxEditor.CurrentLineHighlightVisibility == Visibility.Visible)
+				line = _documentView.ViewLineFromLineIndex(_documentView.Caret.TextLocation.Line);
+
+			if (line == null)
+			{
+				this.RemoveHighlight();
+				return;
+			}
+
+			if (_adornmentInfo == null)
+			{
+				_highlight = new Rectangle();
+				_highlight.Fill = HighlightBrush;
+				_adornmentInfo = this.AdornmentLayer.AddAdornment(_highlight, new Point(0, 0), null);
+			}
+
+			_highlight.Width = _documentView.Presenter.TextArea.ActualWidth;
+			_highlight.Height = line.Bounds.Height;
+			_adornmentInfo.PixelLocation = new Point(0, line.Bounds.Top);
+		}
+
+		#endregion //Methods
+	}
+
+	/// <summary>
+	/// Class that provides a generator of <see cref="CurrentLineHighlightAdornmentGenerator"/>.
+	/// </summary>
+	internal class CurrentLineHighlightAdornmentGeneratorProvider : AdornmentGeneratorProvider
+	{
+		public override SyntaxEditorAdornmentGeneratorBase CreateAdornmentGenerator(DocumentViewBase documentView)
+		{
+			return new CurrentLineHighlightAdornmentGenerator(documentView as EditorDocumentView);
+		}
+	}
+}
