@@ -764,7 +764,7 @@ namespace Infragistics.Controls.Editors
 			this.Height = measure.Height + 2;
 
 			// If we are in overtype or the selection is non-empty then use a suitable width
-            if (this.SyntaxEditor.TextUpdateMode == EditorDocumentViewTextUpdateMode.Replace || this.DocumentView.SelectionLength > 1)
+            if (this.SyntaxEditor.TextUpdateMode == EditorDocumentViewTextUpdateMode.Insert || this.DocumentView.SelectionLength > 1)
             {
                 this.Width = 1;
                 return;

@@ -617,9 +617,6 @@ namespace Infragistics.Controls.Editors
 		{
 			this.ApplyAmbientProperties();
 			this.InvalidateViewLines();
-
-			foreach (EditorDocumentView view in _views)
-				view.Caret.OnAmbientPropertyChanged();
 		}
 
 		private void OnClassificationAppearanceMappingsChanged(object sender, EventArgs e)

@@ -44,6 +44,9 @@ namespace Infragistics.Controls.Editors
 		static XamSyntaxEditor()
 		{
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(XamSyntaxEditor), new FrameworkPropertyMetadata(typeof(XamSyntaxEditor)));
+
+			// the presenter of the active view takes the keyboard focus (see OnGotFocus)
+			IsTabStopProperty.OverrideMetadata(typeof(XamSyntaxEditor), new FrameworkPropertyMetadata(false));
 		}
 
 		/// <summary>
@@ -654,18 +657,9 @@ namespace Infragistics.Controls.Editors
 
 		private void OnDocumentPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			switch (e.PropertyName)
-			{
-				case "Language":
-					// the text is tokenized and parsed differently
-					_lastParsedSnapshot = null;
-					this.InvalidateViewLines();
-					break;
-
-				case "IsReadOnly":
-					this.RefreshViewAdornments();
-					break;
-			}
+			// EditableDocumentsOnly shows or hides the syntax errors
+			if (e.PropertyName == "IsReadOnly")
+				this.RefreshViewAdornments();
 		}
 
 		#endregion //OnDocumentChanged

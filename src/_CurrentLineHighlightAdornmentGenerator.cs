@@ -1,9 +1,7 @@
-using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using Infragistics.Windows.Internal;
 
 namespace Infragistics.Controls.Editors
 {
@@ -17,7 +15,6 @@ namespace Infragistics.Controls.Editors
 		private static readonly Brush HighlightBrush = CreateHighlightBrush();
 
 		private EditorDocumentView _documentView;
-		private PropertyValueTracker _visibilityTracker;
 		private Rectangle _highlight;
 		private AdornmentInfo _adornmentInfo;
 
@@ -31,9 +28,6 @@ namespace Infragistics.Controls.Editors
 			_documentView = documentView;
 			_documentView.LayoutChanged += this.OnLayoutChanged;
 			_documentView.Caret.PropertyChanged += this.OnCaretPropertyChanged;
-			_visibilityTracker = new PropertyValueTracker(documentView.SyntaxEditor,
-				DependencyPropertyUtilities.GetName(XamSyntaxEditor.CurrentLineHighlightVisibilityProperty),
-				this.UpdateHighlight);
 
 			this.UpdateHighlight();
 		}
@@ -58,7 +52,6 @@ namespace Infragistics.Controls.Editors
 			_documentView.LayoutChanged -= this.OnLayoutChanged;
 			_documentView.Caret.PropertyChanged -= this.OnCaretPropertyChanged;
 			_documentView = null;
-			_visibilityTracker = null;
 			this.RemoveHighlight();
 		}
 
