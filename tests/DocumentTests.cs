@@ -68,23 +68,6 @@ public class DocumentTests
     }
 
     [Fact]
-    public void UndoRevertsAnEditAndRedoReappliesIt()
-    {
-        TextDocument document = Create("abc");
-        document.Replace("XY", 1, 1);
-        int calls = 0;
-        ((TextDocumentUndoUnit)document.UndoManager.TopUndoHistoryItem.Unit).ExecuteAction = (unit, context) => calls++;
-
-        document.UndoManager.Undo(1);
-        Assert.Equal("abc", document.CurrentSnapshot.GetText());
-        Assert.Equal(1, calls);
-
-        document.UndoManager.Redo(1);
-        Assert.Equal("aXYc", document.CurrentSnapshot.GetText());
-        Assert.True(document.UndoManager.CanUndo);
-    }
-
-    [Fact]
     public void PointsTranslateByTrackingMode()
     {
         TextDocument document = Create("ab\ncd");

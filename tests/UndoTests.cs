@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using Infragistics.Documents;
 using Infragistics.Undo;
 using Xunit;
 
@@ -159,5 +160,56 @@ public class UndoTests
 		doc.Manager.Undo(1);
 		Assert.Equal("", doc.Text);
 		Assert.False(doc.Manager.CanUndo);
+	}
+
+	[Fact]
+	public void DocumentEditUndoneAndRedone()
+	{
+		var doc = new TextDocument();
+		doc.Insert(0, "x");
+		doc.InitializeText("hello");
+		Assert.False(doc.UndoManager.CanUndo);
+
+		doc.Replace("J", 0, 1);
+		TextDocumentSnapshot edited = doc.CurrentSnapshot;
+		var changes = new List<TextChangedEventArgs>();
+		doc.TextChanged += (s, e) => changes.Add(e);
+
+		doc.UndoManager.Undo(1);
+		Assert.Equal("hello", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
+		Assert.Same(edited, changes[0].BeforeSnapshot);
+		Assert.Same(doc.CurrentSnapshot, changes[0].AfterSnapshot);
+
+		doc.UndoManager.Redo(1);
+		Assert.Equal("Jello", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
+		Assert.Equal(2, changes.Count);
+		Assert.True(doc.UndoManager.CanUndo);
+		Assert.False(doc.UndoManager.CanRedo);
+	}
+
+	[Fact]
+	public void DocumentUnitCallsExecuteActionAfterReverting()
+	{
+		var doc = new TextDocument();
+		doc.Insert(0, "abc");
+		var unit = (TextDocumentUndoUnit)doc.UndoManager.TopUndoHistoryItem.Unit;
+		string textSeen = null;
+		unit.ExecuteAction = (u, info) => textSeen = doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length) + info.ExecuteItemType;
+
+		doc.UndoManager.Undo(1);
+		Assert.Equal("Undo", textSeen);
+	}
+
+	[Fact]
+	public void IndentOfSeveralLinesIsOneStep()
+	{
+		var doc = new TextDocument();
+		doc.InitializeText("a\nb");
+		doc.IndentLines(0, 2);
+		Assert.NotEqual("a\nb", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
+
+		doc.UndoManager.Undo(1);
+		Assert.Equal("a\nb", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
+		Assert.False(doc.UndoManager.CanUndo);
 	}
 }
