@@ -119,6 +119,7 @@ namespace Infragistics.Controls.Editors
             if (snapshot != null)
                 linesEnumerator = snapshot.GetLines(firstLineNumber, false).GetEnumerator();
 
+            reader.TotalLength = reader.TotalTextLength = 0;
             visibleLines.BeginUpdate();
             visibleLines.Clear();
 

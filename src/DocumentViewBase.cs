@@ -393,6 +393,9 @@ namespace Infragistics.Controls.Editors
 		internal virtual void InvalidateLines()
 		{
 			this.RebuildLines();
+
+			// the presenter takes the editor's Background when it is arranged
+			this.Presenter.InvalidateArrange();
 		}
 
 		internal void InvalidateTextLayer()
@@ -422,6 +425,10 @@ namespace Infragistics.Controls.Editors
 		internal void OnIsActiveChanged()
 		{
 			EventHandler handler = this.IsActive ? this.Activated : this.Deactivated;
+
+			// the keyboard input goes to the active view
+			if (this.IsActive && this.SyntaxEditor.IsKeyboardFocusWithin)
+				this.Presenter.Focus();
 
 			if (handler != null)
 				handler(this, EventArgs.Empty);

@@ -92,9 +92,6 @@ namespace Infragistics.Controls.Editors
 		public void Activate()
 		{
 			this.SyntaxEditor.ActiveDocumentView = this;
-
-			if (this.SyntaxEditor.IsKeyboardFocusWithin)
-				this.Presenter.Focus();
 		}
 
 		/// <summary>

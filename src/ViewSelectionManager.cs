@@ -143,6 +143,7 @@ namespace Infragistics.Controls.Editors
 
                             layoutChanged = (sender, args) =>
                                 {
+                                    documentView.Caret.SetSnapshotPoint(newLineLocation, false /*viewLocationPointTrackingMode*/);
                                     EnsureSelectionEndCharacterIsInView();
 
                                     documentView.LayoutChanged -= layoutChanged;

@@ -669,7 +669,12 @@ namespace Infragistics.Controls.Editors
 		private void RefreshViewAdornments()
 		{
 			foreach (EditorDocumentView view in _views)
+			{
 				view.RefreshAdornments();
+
+				// the squiggles are redrawn from the LayoutChanged that follows
+				view.InvalidateTextLayer();
+			}
 		}
 
 		#endregion //RefreshViewAdornments

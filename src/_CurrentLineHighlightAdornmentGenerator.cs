@@ -111,7 +111,7 @@ namespace Infragistics.Controls.Editors
 
 			_highlight.Width = _documentView.Presenter.TextArea.ActualWidth;
 			_highlight.Height = line.Bounds.Height;
-			_adornmentInfo.PixelLocation = new Point(0, line.Bounds.Top);
+			_adornmentInfo.PixelLocation = new Point(_documentView.HorizontalLineOffset, line.Bounds.Top);
 		}
 
 		#endregion //Methods

@@ -50,19 +50,19 @@ public class TokenTests
     {
         TextDocumentSnapshot snapshot = Create("ab  c\r\n\r\n=+ x\ny").CurrentSnapshot;
 
-        Assert.Equal("ab/0|  /0|c\r\n/2", Describe(snapshot.LineFromIndex(0)));
+        Assert.Equal("ab/0|  /0|c/0|\r\n/2", Describe(snapshot.LineFromIndex(0)));
         Assert.Equal("\r\n/2", Describe(snapshot.LineFromIndex(1)));
-        Assert.Equal("=+/0| /0|x\n/1", Describe(snapshot.LineFromIndex(2)));
+        Assert.Equal("=+/0| /0|x/0|\n/1", Describe(snapshot.LineFromIndex(2)));
         Assert.Equal("y/0|/0/eos", Describe(snapshot.LineFromIndex(3)));
         Assert.Equal("/0/eos", Describe(Create("a\n").CurrentSnapshot.LineFromIndex(1)));
         Assert.Equal(LanguageElement.LineWhitespace, snapshot.LineFromIndex(0).GetTokenAtIndex(1, true).TerminalSymbol.LanguageElement);
 
         // the token at an offset: inside the line break, and at the end of the document
         SnapshotLineInfo first = snapshot.LineFromIndex(0);
-        Assert.Equal(4, first.GetTokenAtOffset(6, true).OverallOffset);
+        Assert.Equal(5, first.GetTokenAtOffset(6, true).OverallOffset);
         int start, end;
         Assert.Equal(2, first.LineInfo.LineInfoInternal.GetTokenAtOffset(6, out start, out end).NewLineCharCount);
-        Assert.Equal(4, start);
+        Assert.Equal(5, start);
         Assert.Equal(7, end);
         Assert.True(snapshot.TokenLineBuffer.TokenFromOffset(snapshot.Length, true).IsEndOfStream);
     }
@@ -84,9 +84,9 @@ public class TokenTests
         Assert.Equal("bar", scanner.CurrentWord.Value.Span.Snapshot.GetText(9, 3));
         Assert.Equal(new TextSpan(9, 3), scanner.CurrentWord.Value.Span.TextSpan);
 
-        scanner.CurrentOffset = 14; // a line of whitespace only: the next line's token
+        scanner.CurrentOffset = 14; // a line of whitespace only: its line break
         Assert.True(scanner.SeekToToken(TokenScanType.Valid, t => t.TerminalSymbol.LanguageElement != LanguageElement.LineWhitespace));
-        Assert.Equal(16, scanner.CurrentOffset);
+        Assert.Equal(15, scanner.CurrentOffset);
     }
 
     [Fact]

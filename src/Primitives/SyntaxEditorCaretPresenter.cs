@@ -34,6 +34,7 @@ namespace Infragistics.Controls.Editors.Primitives
 			_caret = caret;
 
 			this.IsHitTestVisible = false;
+			this.Focusable = false;
 			this.RenderTransform = _translateTransform;
 
 			caret.PropertyChanged += this.OnCaretPropertyChanged;

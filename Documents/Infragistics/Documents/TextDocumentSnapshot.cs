@@ -222,7 +222,7 @@ namespace Infragistics.Documents
 
     #region LineInfoInternal
 
-    // the tokens of one line: the language's tokens, the line break joined to the last one, and end of stream on the last line
+    // the tokens of one line: the language's tokens, then a token of the line break, or of end of stream on the last line
     internal class LineInfoInternal
     {
         private readonly LexerToken[] _tokens;
@@ -239,15 +239,7 @@ namespace Infragistics.Documents
             }
 
             int newLineCharCount = line.Length - line.TextLength;
-            if (newLineCharCount > 0)
-            {
-                if (tokens.Count == 0)
-                    tokens.Add(new LexerToken(TerminalSymbol.NewLine, newLineCharCount, newLineCharCount));
-                else
-                    tokens[tokens.Count - 1] = new LexerToken(tokens[tokens.Count - 1].TerminalSymbol, tokens[tokens.Count - 1].Length + newLineCharCount, newLineCharCount);
-            }
-            else
-                tokens.Add(new LexerToken(TerminalSymbol.EndOfStream, 0, 0));
+            tokens.Add(newLineCharCount > 0 ? new LexerToken(TerminalSymbol.NewLine, newLineCharCount, newLineCharCount) : new LexerToken(TerminalSymbol.EndOfStream, 0, 0));
 
             _tokens = tokens.ToArray();
             _offsets = new int[_tokens.Length];
