@@ -50,7 +50,7 @@ namespace Infragistics.Controls.Editors
 		}
 
 		/// <summary>
-		/// Initializes a new <see cref="XamSyntaxEditor"/> with an empty <see cref="TextDocument"/> and one document view.
+		/// Initializes a new <see cref="XamSyntaxEditor"/> with an empty <see cref="TextDocument"/>; its first document view is created with its template.
 		/// </summary>
 		public XamSyntaxEditor()
 		{
@@ -66,10 +66,6 @@ namespace Infragistics.Controls.Editors
 
 			this.AllowDrop = true;
 			this.Document = new TextDocument();
-
-			EditorDocumentView view = new EditorDocumentView(this);
-			_views.Add(view);
-			this.ActiveDocumentView = view;
 			this.UpdateMiniSplitterVisibility();
 		}
 
@@ -124,6 +120,14 @@ namespace Infragistics.Controls.Editors
 			}
 
 			_layoutPanel.Initialize(this);
+
+			// the first view is created with the template, after the properties set on the control before it
+			if (_views.Count == 0)
+			{
+				EditorDocumentView view = new EditorDocumentView(this);
+				_views.Add(view);
+				this.ActiveDocumentView = view;
+			}
 
 			foreach (DocumentViewBase view in _views)
 				_layoutPanel.AddViewPresenter(view.Presenter);
@@ -286,7 +290,7 @@ namespace Infragistics.Controls.Editors
 		/// </summary>
 		public Caret Caret
 		{
-			get { return this.ActiveDocumentView.Caret; }
+			get { return this.ActiveDocumentView == null ? null : this.ActiveDocumentView.Caret; }
 		}
 
 		#endregion //Caret

@@ -68,7 +68,7 @@ namespace Infragistics.Controls.Editors.Primitives
 					typeof(EditorDocumentViewScrollBarArea).Name));
 			}
 
-			_miniSplitter.Orientation = (this.Orientation == Orientation.Vertical) ? Orientation.Vertical : Orientation.Horizontal;
+			_miniSplitter.Orientation = (this.Orientation == Orientation.Vertical) ? Orientation.Horizontal : Orientation.Vertical;
 
 			this.BindMiniSplitterVisibility(_miniSplitter,
 				(_miniSplitter.Orientation == Orientation.Vertical) ?
