@@ -127,6 +127,9 @@ namespace Infragistics.Controls.Editors
 				EditorDocumentView view = new EditorDocumentView(this);
 				_views.Add(view);
 				this.ActiveDocumentView = view;
+
+				if (_splitStatus != EditorDocumentViewSplitStatus.NotSplit)
+					_views.Add(new EditorDocumentView(this));
 			}
 
 			foreach (DocumentViewBase view in _views)

@@ -79,7 +79,7 @@ public class TokenTests
         Assert.Equal(new TextSpan(2, 5), scanner.CurrentWord.Value.Span.TextSpan);
 
         scanner.CurrentOffset = 7; // just after the word
-        Assert.Equal(new TextSpan(2, 5), scanner.CurrentWord.Value.Span.TextSpan);
+        Assert.Null(scanner.CurrentWord);
         scanner.CurrentOffset = 10;
         Assert.Equal("bar", scanner.CurrentWord.Value.Span.Snapshot.GetText(9, 3));
         Assert.Equal(new TextSpan(9, 3), scanner.CurrentWord.Value.Span.TextSpan);

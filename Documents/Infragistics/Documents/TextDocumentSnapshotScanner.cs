@@ -59,7 +59,7 @@ namespace Infragistics.Documents
         }
 
         /// <summary>
-        /// Returns the word (run of letters, digits and '_') holding the character at <see cref="CurrentOffset"/>, or ending there; null if there is none.
+        /// Returns the word (run of letters, digits and '_') holding the character at <see cref="CurrentOffset"/>; null if that character is not in a word.
         /// </summary>
         public Word? CurrentWord
         {
@@ -69,14 +69,14 @@ namespace Infragistics.Documents
                 int start = _currentOffset;
                 int end = _currentOffset;
 
-                while (start > 0 && IsWordChar(text[start - 1]))
-                    start--;
-
                 while (end < text.Length && IsWordChar(text[end]))
                     end++;
 
-                if (start == end)
+                if (end == _currentOffset)
                     return null;
+
+                while (start > 0 && IsWordChar(text[start - 1]))
+                    start--;
 
                 return new Word(new SnapshotSpan(_snapshot, start, end - start));
             }

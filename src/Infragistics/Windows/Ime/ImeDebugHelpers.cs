@@ -42,6 +42,8 @@ namespace Infragistics.Windows.Ime
 			return "++++   " + name + " (hwnd: " + hwnd.ToString("X") + ", wParam: " + wParam.ToString("X") + ", lParam: " + lParam.ToString("X") + ")";
 		}
 
+		// the tracing is switched on in debug builds only
+		[Conditional("DEBUG")]
 		internal static void SetImeDebugOn()
 		{
 			s_isImeDebugOn = true;
