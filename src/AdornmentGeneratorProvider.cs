@@ -6,13 +6,6 @@ namespace Infragistics.Controls.Editors
 	public abstract class AdornmentGeneratorProvider
 	{
 		/// <summary>
-		/// Initializes a new instance of the <see cref="AdornmentGeneratorProvider"/> class.
-		/// </summary>
-		protected AdornmentGeneratorProvider()
-		{
-		}
-
-		/// <summary>
 		/// Creates an adornment generator for the specified document view.
 		/// </summary>
 		/// <param name="documentView">The document view to adorn.</param>

@@ -389,7 +389,6 @@ namespace Infragistics.Controls.Editors
 			return Math.Max(0, Math.Min(lineIndex, this.CurrentSnapshot.LineCount - 1));
 		}
 
-		// Rebuilds all visible lines on the next layout pass (appearance, font or tab changes).
 		internal virtual void InvalidateLines()
 		{
 			this.RebuildLines();
@@ -443,8 +442,7 @@ namespace Infragistics.Controls.Editors
 				handler(this, args);
 		}
 
-		// The view leaves the editor.
-		internal virtual void OnRemoved()
+		internal void OnRemoved()
 		{
 			this.HookDocument(this.Document, false);
 

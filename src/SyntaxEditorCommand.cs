@@ -91,7 +91,6 @@ namespace Infragistics.Controls.Editors
 			if (document == null || view == null)
 				return false;
 
-			EditorDocumentViewSplitOptions options = editor.SplitOptions;
 			switch (this.CommandType)
 			{
 				case SyntaxEditorCommandType.Copy:
@@ -113,11 +112,9 @@ namespace Infragistics.Controls.Editors
 				case SyntaxEditorCommandType.DeleteToEndOfCurrentWord:
 					return !document.IsReadOnly;
 				case SyntaxEditorCommandType.SplitEditAreaVertically:
-					return editor.SplitStatus == EditorDocumentViewSplitStatus.NotSplit &&
-						(options == EditorDocumentViewSplitOptions.AllowVerticalAndHorizontalSplits || options == EditorDocumentViewSplitOptions.AllowVerticalSplitsOnly);
+					return editor.CanSplit(true);
 				case SyntaxEditorCommandType.SplitEditAreaHorizontally:
-					return editor.SplitStatus == EditorDocumentViewSplitStatus.NotSplit &&
-						(options == EditorDocumentViewSplitOptions.AllowVerticalAndHorizontalSplits || options == EditorDocumentViewSplitOptions.AllowHorizontalSplitsOnly);
+					return editor.CanSplit(false);
 				case SyntaxEditorCommandType.RemoveSplitFromEditArea:
 					return editor.SplitStatus != EditorDocumentViewSplitStatus.NotSplit;
 			}

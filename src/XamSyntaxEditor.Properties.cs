@@ -158,17 +158,10 @@ namespace Infragistics.Controls.Editors
 			typeof(Visibility), typeof(XamSyntaxEditor), new PropertyMetadata(Visibility.Visible));
 
 		/// <summary>
-		/// Identifies the <see cref="HorizontalMiniSplitterVisibility"/> dependency property.
+		/// Identifies the read-only HorizontalMiniSplitterVisibility dependency property: whether the mini splitter that splits the edit area
+		/// horizontally is shown (not split, and allowed by <see cref="SplitOptions"/>).
 		/// </summary>
 		public static readonly DependencyProperty HorizontalMiniSplitterVisibilityProperty = HorizontalMiniSplitterVisibilityPropertyKey.DependencyProperty;
-
-		/// <summary>
-		/// Returns whether the mini splitter that splits the edit area horizontally is shown (not split, and allowed by <see cref="SplitOptions"/>).
-		/// </summary>
-		public Visibility HorizontalMiniSplitterVisibility
-		{
-			get { return (Visibility)this.GetValue(HorizontalMiniSplitterVisibilityProperty); }
-		}
 
 		/// <summary>
 		/// Identifies the <see cref="HorizontalSplitterVisibility"/> dependency property.
@@ -219,17 +212,10 @@ namespace Infragistics.Controls.Editors
 			typeof(Visibility), typeof(XamSyntaxEditor), new PropertyMetadata(Visibility.Visible));
 
 		/// <summary>
-		/// Identifies the <see cref="VerticalMiniSplitterVisibility"/> dependency property.
+		/// Identifies the read-only VerticalMiniSplitterVisibility dependency property: whether the mini splitter that splits the edit area
+		/// vertically is shown (not split, and allowed by <see cref="SplitOptions"/>).
 		/// </summary>
 		public static readonly DependencyProperty VerticalMiniSplitterVisibilityProperty = VerticalMiniSplitterVisibilityPropertyKey.DependencyProperty;
-
-		/// <summary>
-		/// Returns whether the mini splitter that splits the edit area vertically is shown (not split, and allowed by <see cref="SplitOptions"/>).
-		/// </summary>
-		public Visibility VerticalMiniSplitterVisibility
-		{
-			get { return (Visibility)this.GetValue(VerticalMiniSplitterVisibilityProperty); }
-		}
 
 		/// <summary>
 		/// Identifies the <see cref="VerticalSplitterVisibility"/> dependency property.
@@ -606,7 +592,7 @@ namespace Infragistics.Controls.Editors
 			return map;
 		}
 
-		private static Brush CreateFrozenBrush(byte a, byte r, byte g, byte b)
+		internal static Brush CreateFrozenBrush(byte a, byte r, byte g, byte b)
 		{
 			SolidColorBrush brush = new SolidColorBrush(Color.FromArgb(a, r, g, b));
 			brush.Freeze();

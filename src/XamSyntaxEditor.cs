@@ -461,7 +461,6 @@ namespace Infragistics.Controls.Editors
 
 		internal EditorDocumentViewSplitStatus SplitStatusInternal
 		{
-			get { return _splitStatus; }
 			set
 			{
 				EditorDocumentViewSplitStatus oldStatus = _splitStatus;
@@ -483,6 +482,19 @@ namespace Infragistics.Controls.Editors
 		#region Methods
 
 		#region Internal Methods
+
+		#region CanSplit
+
+		// true if the edit area is not split and SplitOptions allows splitting it in the given direction
+		internal bool CanSplit(bool vertically)
+		{
+			EditorDocumentViewSplitOptions options = this.SplitOptions;
+
+			return _splitStatus == EditorDocumentViewSplitStatus.NotSplit && (options == EditorDocumentViewSplitOptions.AllowVerticalAndHorizontalSplits ||
+				options == (vertically ? EditorDocumentViewSplitOptions.AllowVerticalSplitsOnly : EditorDocumentViewSplitOptions.AllowHorizontalSplitsOnly));
+		}
+
+		#endregion //CanSplit
 
 		#region OnSplitOperationEnded
 
@@ -694,12 +706,8 @@ namespace Infragistics.Controls.Editors
 			if (_isSplitOperationInProgress)
 				return;
 
-			EditorDocumentViewSplitOptions options = this.SplitOptions;
-			bool notSplit = _splitStatus == EditorDocumentViewSplitStatus.NotSplit;
-			bool vertical = notSplit && !this.MeasuredWithInfiniteWidth &&
-				(options == EditorDocumentViewSplitOptions.AllowVerticalAndHorizontalSplits || options == EditorDocumentViewSplitOptions.AllowVerticalSplitsOnly);
-			bool horizontal = notSplit && !this.MeasuredWithInfiniteHeight &&
-				(options == EditorDocumentViewSplitOptions.AllowVerticalAndHorizontalSplits || options == EditorDocumentViewSplitOptions.AllowHorizontalSplitsOnly);
+			bool vertical = !this.MeasuredWithInfiniteWidth && this.CanSplit(true);
+			bool horizontal = !this.MeasuredWithInfiniteHeight && this.CanSplit(false);
 
 			this.SetValue(VerticalMiniSplitterVisibilityPropertyKey, vertical ? Visibility.Visible : Visibility.Collapsed);
 			this.SetValue(HorizontalMiniSplitterVisibilityPropertyKey, horizontal ? Visibility.Visible : Visibility.Collapsed);

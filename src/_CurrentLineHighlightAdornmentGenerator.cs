@@ -12,10 +12,9 @@ namespace Infragistics.Controls.Editors
 	{
 		#region Member Variables
 
-		private static readonly Brush HighlightBrush = CreateHighlightBrush();
+		private static readonly Brush HighlightBrush = XamSyntaxEditor.CreateFrozenBrush(0x30, 0xA0, 0xA0, 0xA0);
 
 		private EditorDocumentView _documentView;
-		private Rectangle _highlight;
 		private AdornmentInfo _adornmentInfo;
 
 		#endregion //Member Variables
@@ -28,8 +27,6 @@ namespace Infragistics.Controls.Editors
 			_documentView = documentView;
 			_documentView.LayoutChanged += this.OnLayoutChanged;
 			_documentView.Caret.PropertyChanged += this.OnCaretPropertyChanged;
-
-			this.UpdateHighlight();
 		}
 
 		#endregion //Constructor
@@ -59,13 +56,6 @@ namespace Infragistics.Controls.Editors
 
 		#region Methods
 
-		private static Brush CreateHighlightBrush()
-		{
-			Brush brush = new SolidColorBrush(Color.FromArgb(0x30, 0xA0, 0xA0, 0xA0));
-			brush.Freeze();
-			return brush;
-		}
-
 		private void OnCaretPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			if (e.PropertyName == "TextLocation")
@@ -83,7 +73,6 @@ namespace Infragistics.Controls.Editors
 			{
 				this.AdornmentLayer.RemoveAdornment(_adornmentInfo);
 				_adornmentInfo = null;
-				_highlight = null;
 			}
 		}
 
@@ -103,14 +92,11 @@ namespace Infragistics.Controls.Editors
 			}
 
 			if (_adornmentInfo == null)
-			{
-				_highlight = new Rectangle();
-				_highlight.Fill = HighlightBrush;
-				_adornmentInfo = this.AdornmentLayer.AddAdornment(_highlight, new Point(0, 0), null);
-			}
+				_adornmentInfo = this.AdornmentLayer.AddAdornment(new Rectangle { Fill = HighlightBrush }, new Point(0, 0), null);
 
-			_highlight.Width = _documentView.Presenter.TextArea.ActualWidth;
-			_highlight.Height = line.Bounds.Height;
+			Rectangle highlight = (Rectangle)_adornmentInfo.Element;
+			highlight.Width = _documentView.Presenter.TextArea.ActualWidth;
+			highlight.Height = line.Bounds.Height;
 			_adornmentInfo.PixelLocation = new Point(_documentView.HorizontalLineOffset, line.Bounds.Top);
 		}
 

@@ -13,7 +13,7 @@ public class TokenTests
     private class BangLanguage : LanguageBase
     {
         internal readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim();
-        private static readonly TerminalSymbol Text = new TerminalSymbol("Text", LanguageElement.Text, ClassificationType.Identifier);
+        private static readonly TerminalSymbol Text = new TerminalSymbol(LanguageElement.Text, ClassificationType.Identifier);
 
         public override IEnumerable<LexerToken> Tokenize(string lineText)
         {

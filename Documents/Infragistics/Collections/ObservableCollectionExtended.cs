@@ -15,17 +15,6 @@ namespace Infragistics.Collections
 
 		#endregion //Member Variables
 
-		#region Constructor
-
-		/// <summary>
-		/// Initializes a new empty <see cref="ObservableCollectionExtended{T}"/>.
-		/// </summary>
-		public ObservableCollectionExtended()
-		{
-		}
-
-		#endregion //Constructor
-
 		#region Base Class Overrides
 
 		/// <summary>

@@ -119,14 +119,6 @@ namespace Infragistics.Documents
             return _builtIn[classification];
         }
 
-        /// <summary>
-        /// Returns the key.
-        /// </summary>
-        public override string ToString()
-        {
-            return _key;
-        }
-
         #endregion //Methods
     }
 

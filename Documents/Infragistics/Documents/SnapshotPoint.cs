@@ -122,14 +122,6 @@ namespace Infragistics.Documents
         }
 
         /// <summary>
-        /// Returns the position as text.
-        /// </summary>
-        public override string ToString()
-        {
-            return _position.ToString();
-        }
-
-        /// <summary>
         /// Translates the point to another snapshot of the same document with <see cref="PointTrackingMode.Positive"/>.
         /// </summary>
         public SnapshotPoint TranslateTo(TextDocumentSnapshot targetSnapshot)
@@ -239,11 +231,6 @@ namespace Infragistics.Documents
         public SnapshotPoint End { get { return new SnapshotPoint(_snapshot, _span.End); } }
 
         /// <summary>
-        /// Returns the number of characters of the span.
-        /// </summary>
-        public int Length { get { return _span.Length; } }
-
-        /// <summary>
         /// Returns the offset of the first character.
         /// </summary>
         public int Offset { get { return _span.Offset; } }
@@ -266,14 +253,6 @@ namespace Infragistics.Documents
         #endregion //Properties
 
         #region Methods
-
-        /// <summary>
-        /// Returns the span as text.
-        /// </summary>
-        public override string ToString()
-        {
-            return _span.ToString();
-        }
 
         /// <summary>
         /// Translates the span to another (later or earlier) snapshot of the same document.

@@ -158,7 +158,11 @@ namespace Infragistics.Documents
         public void IndentLines(int startLineIndex, int lineCount)
         {
             string indent = _tabEntryBehavior == TabEntryBehavior.InsertTabIntelligently ? new string(' ', _tabExtent) : "\t";
-            this.ChangeLines(startLineIndex, lineCount, line => line.TextLength > 0 ? this.Insert(line.OverallOffset, indent) : false);
+            this.ChangeLines(startLineIndex, lineCount, line =>
+            {
+                if (line.TextLength > 0)
+                    this.Insert(line.OverallOffset, indent);
+            });
         }
 
         /// <summary>
@@ -196,7 +200,7 @@ namespace Infragistics.Documents
                 if (count < line.TextLength && count < _tabExtent && line.GetCharacter(count) == '\t')
                     count++;
 
-                return count > 0 && this.Replace(string.Empty, line.OverallOffset, count);
+                this.Replace(string.Empty, line.OverallOffset, count);
             });
         }
 
@@ -256,7 +260,7 @@ namespace Infragistics.Documents
         #region Private Methods
 
         // applies the edit to each line of the range as one undo transaction
-        private void ChangeLines(int startLineIndex, int lineCount, Func<SnapshotLineInfo, bool> edit)
+        private void ChangeLines(int startLineIndex, int lineCount, Action<SnapshotLineInfo> edit)
         {
             if (_isReadOnly)
                 return;

@@ -16,7 +16,6 @@ namespace Infragistics.Documents
         private readonly LanguageBase _language;
         private readonly int[] _lineStarts;
         private readonly LineInfo[] _lines;
-        private TokenLineBuffer _tokenLineBuffer;
 
         #endregion //Member Variables
 
@@ -66,16 +65,7 @@ namespace Infragistics.Documents
 
         internal string Text { get { return _text; } }
 
-        internal TokenLineBuffer TokenLineBuffer
-        {
-            get
-            {
-                if (_tokenLineBuffer == null)
-                    _tokenLineBuffer = new TokenLineBuffer(this);
-
-                return _tokenLineBuffer;
-            }
-        }
+        internal TokenLineBuffer TokenLineBuffer { get { return new TokenLineBuffer(this); } }
 
         #endregion //Properties
 
@@ -171,14 +161,6 @@ namespace Infragistics.Documents
                 return _text.Length;
 
             return _lineStarts[location.Line] + location.Character;
-        }
-
-        /// <summary>
-        /// Returns the text of the snapshot.
-        /// </summary>
-        public override string ToString()
-        {
-            return _text;
         }
 
         #endregion //Methods

@@ -96,7 +96,7 @@ namespace Infragistics.Documents
             while (!token.IsEndOfStream)
             {
                 token = _snapshot.TokenLineBuffer.TokenFromOffset(token.OverallEnd, true);
-                if (tokenFilter == null || tokenFilter(token))
+                if (tokenFilter(token))
                 {
                     _currentOffset = token.OverallOffset;
                     return true;

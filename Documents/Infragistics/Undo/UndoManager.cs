@@ -82,7 +82,7 @@ namespace Infragistics.Undo
 			if (_transactions.Count == 0)
 				_redoHistory.Clear();
 
-			if (units.Count > 0 && units[units.Count - 1].MergeInternal(new UndoMergeContext(this, unit)) == UndoMergeAction.Merged)
+			if (units.Count > 0 && units[units.Count - 1].MergeInternal(new UndoMergeContext(unit)) == UndoMergeAction.Merged)
 				return;
 
 			units.Add(unit);

@@ -7,30 +7,20 @@ namespace Infragistics.Undo
 	{
 		#region Member Variables
 
-		private UndoManager _undoManager;
 		private UndoUnit _unitBeingAdded;
 
 		#endregion //Member Variables
 
 		#region Constructor
 
-		internal UndoMergeContext(UndoManager undoManager, UndoUnit unitBeingAdded)
+		internal UndoMergeContext(UndoUnit unitBeingAdded)
 		{
-			_undoManager = undoManager;
 			_unitBeingAdded = unitBeingAdded;
 		}
 
 		#endregion //Constructor
 
 		#region Properties
-
-		/// <summary>
-		/// Returns the manager to which the unit is being added.
-		/// </summary>
-		public UndoManager UndoManager
-		{
-			get { return _undoManager; }
-		}
 
 		/// <summary>
 		/// Returns the unit being added.

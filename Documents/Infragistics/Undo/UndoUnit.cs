@@ -5,17 +5,6 @@ namespace Infragistics.Undo
 	/// </summary>
 	public abstract class UndoUnit
 	{
-		#region Constructor
-
-		/// <summary>
-		/// Initializes a new <see cref="UndoUnit"/>.
-		/// </summary>
-		protected UndoUnit()
-		{
-		}
-
-		#endregion //Constructor
-
 		#region Properties
 
 		/// <summary>

@@ -57,11 +57,6 @@ namespace Infragistics.Documents.Parsing
         #region Properties
 
         /// <summary>
-        /// Returns the message.
-        /// </summary>
-        public string Message { get { return _message; } }
-
-        /// <summary>
         /// Returns the severity.
         /// </summary>
         public DiagnosticSeverity Severity { get { return _severity; } }
@@ -122,9 +117,8 @@ namespace Infragistics.Documents.Parsing
     {
         #region Member Variables
 
-        private static readonly TerminalSymbol WhitespaceSymbol = new TerminalSymbol("Whitespace", LanguageElement.LineWhitespace, ClassificationType.Whitespace);
-        private static readonly TerminalSymbol WordSymbol = new TerminalSymbol("Word", LanguageElement.Text, ClassificationType.PlainText);
-        private static readonly TerminalSymbol OtherSymbol = new TerminalSymbol("Other", LanguageElement.Text, ClassificationType.PlainText);
+        private static readonly TerminalSymbol WhitespaceSymbol = new TerminalSymbol(LanguageElement.LineWhitespace, ClassificationType.Whitespace);
+        private static readonly TerminalSymbol TextSymbol = new TerminalSymbol(LanguageElement.Text, ClassificationType.PlainText);
 
         #endregion //Member Variables
 
@@ -139,30 +133,19 @@ namespace Infragistics.Documents.Parsing
             while (i < lineText.Length)
             {
                 int start = i;
-                char c = lineText[i];
-                TerminalSymbol symbol;
+                int kind = GetCharKind(lineText[i]);
 
-                if (char.IsWhiteSpace(c))
-                {
-                    symbol = WhitespaceSymbol;
-                    while (i < lineText.Length && char.IsWhiteSpace(lineText[i]))
-                        i++;
-                }
-                else if (TextDocumentSnapshotScanner.IsWordChar(c))
-                {
-                    symbol = WordSymbol;
-                    while (i < lineText.Length && TextDocumentSnapshotScanner.IsWordChar(lineText[i]))
-                        i++;
-                }
-                else
-                {
-                    symbol = OtherSymbol;
-                    while (i < lineText.Length && !char.IsWhiteSpace(lineText[i]) && !TextDocumentSnapshotScanner.IsWordChar(lineText[i]))
-                        i++;
-                }
+                while (i < lineText.Length && GetCharKind(lineText[i]) == kind)
+                    i++;
 
-                yield return new LexerToken(symbol, i - start);
+                yield return new LexerToken(kind == 0 ? WhitespaceSymbol : TextSymbol, i - start);
             }
+        }
+
+        // 0: whitespace, 1: word character, 2: other
+        private static int GetCharKind(char c)
+        {
+            return char.IsWhiteSpace(c) ? 0 : TextDocumentSnapshotScanner.IsWordChar(c) ? 1 : 2;
         }
 
         #endregion //Tokenize

@@ -61,14 +61,6 @@ namespace Infragistics.Documents.Parsing
             return (_line << 16) ^ _character;
         }
 
-        /// <summary>
-        /// Returns the location as "(line, character)".
-        /// </summary>
-        public override string ToString()
-        {
-            return "(" + _line + ", " + _character + ")";
-        }
-
         #endregion //Methods
 
         #region Operators
@@ -176,14 +168,6 @@ namespace Infragistics.Documents.Parsing
         public override int GetHashCode()
         {
             return (_offset << 12) ^ _length;
-        }
-
-        /// <summary>
-        /// Returns the span as "[offset..end)".
-        /// </summary>
-        public override string ToString()
-        {
-            return "[" + _offset + ".." + this.End + ")";
         }
 
         #endregion //Methods

@@ -27,16 +27,15 @@ namespace Infragistics.Documents.Parsing
     #region TerminalSymbol
 
     /// <summary>
-    /// Describes a kind of token: its name, language element and classification.
+    /// Describes a kind of token: its language element and classification.
     /// </summary>
     public class TerminalSymbol
     {
         #region Member Variables
 
-        internal static readonly TerminalSymbol NewLine = new TerminalSymbol("NewLine", LanguageElement.NewLine, ClassificationType.Whitespace);
-        internal static readonly TerminalSymbol EndOfStream = new TerminalSymbol("EndOfStream", LanguageElement.EndOfStream, ClassificationType.Whitespace);
+        internal static readonly TerminalSymbol NewLine = new TerminalSymbol(LanguageElement.NewLine, ClassificationType.Whitespace);
+        internal static readonly TerminalSymbol EndOfStream = new TerminalSymbol(LanguageElement.EndOfStream, ClassificationType.Whitespace);
 
-        private readonly string _name;
         private readonly LanguageElement _languageElement;
         private readonly ClassificationType _classificationType;
 
@@ -47,12 +46,10 @@ namespace Infragistics.Documents.Parsing
         /// <summary>
         /// Creates a new <see cref="TerminalSymbol"/>.
         /// </summary>
-        /// <param name="name">The name of the symbol.</param>
         /// <param name="languageElement">The kind of element.</param>
         /// <param name="classificationType">The classification used to draw tokens of this symbol.</param>
-        public TerminalSymbol(string name, LanguageElement languageElement, ClassificationType classificationType)
+        public TerminalSymbol(LanguageElement languageElement, ClassificationType classificationType)
         {
-            _name = name;
             _languageElement = languageElement;
             _classificationType = classificationType;
         }
@@ -76,24 +73,7 @@ namespace Infragistics.Documents.Parsing
         /// </summary>
         public LanguageElement LanguageElement { get { return _languageElement; } }
 
-        /// <summary>
-        /// Returns the name of the symbol.
-        /// </summary>
-        public string Name { get { return _name; } }
-
         #endregion //Properties
-
-        #region ToString
-
-        /// <summary>
-        /// Returns the name of the symbol.
-        /// </summary>
-        public override string ToString()
-        {
-            return _name;
-        }
-
-        #endregion //ToString
     }
 
     #endregion //TerminalSymbol
@@ -189,14 +169,6 @@ namespace Infragistics.Documents.Parsing
         public override int GetHashCode()
         {
             return (_overallOffset << 8) ^ _lexerToken.Length;
-        }
-
-        /// <summary>
-        /// Returns the symbol and span of the token.
-        /// </summary>
-        public override string ToString()
-        {
-            return this.TerminalSymbol + " " + this.Span;
         }
 
         #endregion //Methods
