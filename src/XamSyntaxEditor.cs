@@ -504,10 +504,10 @@ namespace Infragistics.Controls.Editors
 
 			if (_splitStatus == EditorDocumentViewSplitStatus.NotSplit && _views.Count > 1)
 			{
-				EditorDocumentView view = (EditorDocumentView)_views[1];
+				EditorDocumentView view = (EditorDocumentView)_views[0];
 
 				if (this.ActiveDocumentView == view)
-					this.ActiveDocumentView = (EditorDocumentView)_views[0];
+					this.ActiveDocumentView = (EditorDocumentView)_views[1];
 
 				view.OnRemoved();
 
@@ -533,8 +533,9 @@ namespace Infragistics.Controls.Editors
 
 			if (_views.Count == 1)
 			{
+				// the new view goes above (left of) the splitter: a mini splitter's thumb must move with the splitter
 				EditorDocumentView view = new EditorDocumentView(this);
-				_views.Add(view);
+				_views.Insert(0, view);
 
 				if (_layoutPanel != null)
 					_layoutPanel.AddViewPresenter(view.Presenter);
