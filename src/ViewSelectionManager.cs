@@ -1289,7 +1289,7 @@ namespace Infragistics.Controls.Editors
 
             if (_selectionStart.Snapshot.IsCompatibleWith(currentSnapshot))
             {
-                if (this.DocumentView.IsLineIndentingInProgress)
+                if (this.DocumentView.IsLineIndentingInProgress || (_preserveSelectionOnSelectedTextSet && !_isNormalized))
                     _selectionStart = _selectionStart.TranslateTo(currentSnapshot, PointTrackingMode.Negative);
                 else
                     _selectionStart = _selectionStart.TranslateTo(currentSnapshot);
@@ -1297,7 +1297,7 @@ namespace Infragistics.Controls.Editors
  
             if (_selectionEnd.Snapshot.IsCompatibleWith(currentSnapshot))
             {
-                _selectionEnd = _selectionEnd.TranslateTo(currentSnapshot);
+                _selectionEnd = _selectionEnd.TranslateTo(currentSnapshot, _preserveSelectionOnSelectedTextSet && _isNormalized ? PointTrackingMode.Negative : PointTrackingMode.Positive);
             }
 
             _suppressPropertyChangedNotifications = true;
@@ -2073,6 +2073,9 @@ namespace Infragistics.Controls.Editors
             try
             {
                 this.SelectedText = text;
+
+                if (preserveSelection)
+                    this.DocumentView.Caret.SetSnapshotPoint(_selectionEnd, false /*syncSelection*/);
             }
             finally
             {

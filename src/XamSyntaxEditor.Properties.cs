@@ -182,7 +182,7 @@ namespace Infragistics.Controls.Editors
 		/// Identifies the <see cref="LineNumberMarginVisibility"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty LineNumberMarginVisibilityProperty = Register("LineNumberMarginVisibility", typeof(Visibility),
-			Visibility.Visible, null);
+			Visibility.Visible, OnLinesPropertyChanged);
 
 		/// <summary>
 		/// Returns or sets whether the line number margin is shown.
@@ -197,7 +197,7 @@ namespace Infragistics.Controls.Editors
 		/// Identifies the <see cref="RulerMarginVisibility"/> dependency property.
 		/// </summary>
 		public static readonly DependencyProperty RulerMarginVisibilityProperty = Register("RulerMarginVisibility", typeof(Visibility),
-			Visibility.Collapsed, null);
+			Visibility.Collapsed, OnLinesPropertyChanged);
 
 		/// <summary>
 		/// Returns or sets whether the ruler margin is shown.

@@ -183,6 +183,24 @@ namespace Infragistics.Controls.Editors
 
 		#endregion //OnMouseWheel
 
+		#region OnPropertyChanged
+
+		/// <summary>
+		/// Lets the views' presenters know when the input method is enabled or suspended, or no longer.
+		/// </summary>
+		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e)
+		{
+			base.OnPropertyChanged(e);
+
+			if (e.Property == InputMethod.IsInputMethodEnabledProperty || e.Property == InputMethod.IsInputMethodSuspendedProperty)
+			{
+				foreach (DocumentViewBase view in _views)
+					view.Presenter.OnImeStateChanged();
+			}
+		}
+
+		#endregion //OnPropertyChanged
+
 		#region Drag and drop
 
 		/// <summary>
