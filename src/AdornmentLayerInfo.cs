@@ -7,6 +7,16 @@ namespace Infragistics.Controls.Editors
 	/// </summary>
 	public class AdornmentLayerInfo : ISupportPositioning
 	{
+		#region Member Variables
+
+		private static readonly AdornmentLayerInfo s_textBackground = new AdornmentLayerInfo("TextBackground", new string[] { "Selection" }, null);
+		private static readonly AdornmentLayerInfo s_selection = new AdornmentLayerInfo("Selection", new string[] { "TextForeground" }, new string[] { "TextBackground" });
+		private static readonly AdornmentLayerInfo s_textForeground = new AdornmentLayerInfo("TextForeground", new string[] { "SyntaxError" }, new string[] { "Selection" });
+		private static readonly AdornmentLayerInfo s_syntaxError = new AdornmentLayerInfo("SyntaxError", new string[] { "Caret" }, new string[] { "TextForeground" });
+		private static readonly AdornmentLayerInfo s_caret = new AdornmentLayerInfo("Caret", null, new string[] { "SyntaxError" });
+
+		#endregion //Member Variables
+
 		#region Constructor
 
 		/// <summary>
@@ -46,27 +56,42 @@ namespace Infragistics.Controls.Editors
 		/// <summary>
 		/// Returns the layer drawn behind the text.
 		/// </summary>
-		public static AdornmentLayerInfo TextBackground { get; } = new AdornmentLayerInfo("TextBackground", new[] { "Selection" }, null);
+		public static AdornmentLayerInfo TextBackground
+		{
+			get { return s_textBackground; }
+		}
 
 		/// <summary>
 		/// Returns the layer of the selection highlight.
 		/// </summary>
-		public static AdornmentLayerInfo Selection { get; } = new AdornmentLayerInfo("Selection", new[] { "TextForeground" }, new[] { "TextBackground" });
+		public static AdornmentLayerInfo Selection
+		{
+			get { return s_selection; }
+		}
 
 		/// <summary>
 		/// Returns the layer of the text.
 		/// </summary>
-		public static AdornmentLayerInfo TextForeground { get; } = new AdornmentLayerInfo("TextForeground", new[] { "SyntaxError" }, new[] { "Selection" });
+		public static AdornmentLayerInfo TextForeground
+		{
+			get { return s_textForeground; }
+		}
 
 		/// <summary>
 		/// Returns the layer of the syntax error squiggles.
 		/// </summary>
-		public static AdornmentLayerInfo SyntaxError { get; } = new AdornmentLayerInfo("SyntaxError", new[] { "Caret" }, new[] { "TextForeground" });
+		public static AdornmentLayerInfo SyntaxError
+		{
+			get { return s_syntaxError; }
+		}
 
 		/// <summary>
 		/// Returns the layer of the caret.
 		/// </summary>
-		public static AdornmentLayerInfo Caret { get; } = new AdornmentLayerInfo("Caret", null, new[] { "SyntaxError" });
+		public static AdornmentLayerInfo Caret
+		{
+			get { return s_caret; }
+		}
 
 		#endregion //Built-in layers (bottom to top)
 

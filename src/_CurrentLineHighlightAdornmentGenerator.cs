@@ -12,7 +12,7 @@ namespace Infragistics.Controls.Editors
 	{
 		#region Member Variables
 
-		private static readonly Brush HighlightBrush = XamSyntaxEditor.CreateFrozenBrush(0x30, 0xA0, 0xA0, 0xA0);
+		private static readonly Brush s_highlightBrush = XamSyntaxEditor.CreateFrozenBrush(0x30, 0xA0, 0xA0, 0xA0);
 
 		private EditorDocumentView _documentView;
 		private AdornmentInfo _adornmentInfo;
@@ -92,7 +92,7 @@ namespace Infragistics.Controls.Editors
 			}
 
 			if (_adornmentInfo == null)
-				_adornmentInfo = this.AdornmentLayer.AddAdornment(new Rectangle { Fill = HighlightBrush }, new Point(0, 0), null);
+				_adornmentInfo = this.AdornmentLayer.AddAdornment(new Rectangle { Fill = s_highlightBrush }, new Point(0, 0), null);
 
 			Rectangle highlight = (Rectangle)_adornmentInfo.Element;
 			highlight.Width = _documentView.Presenter.TextArea.ActualWidth;

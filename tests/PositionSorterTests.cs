@@ -10,8 +10,8 @@ public class PositionSorterTests
 		public Item(string key, string before = null, string after = null)
 		{
 			this.Key = key;
-			this.Before = before == null ? new string[0] : new[] { before };
-			this.After = after == null ? new string[0] : new[] { after };
+			this.Before = before == null ? new string[0] : new string[] { before };
+			this.After = after == null ? new string[0] : new string[] { after };
 		}
 
 		public string Key { get; private set; }

@@ -13,11 +13,11 @@ public class TokenTests
     private class BangLanguage : LanguageBase
     {
         internal readonly System.Threading.ManualResetEventSlim Gate = new System.Threading.ManualResetEventSlim();
-        private static readonly TerminalSymbol Text = new TerminalSymbol(LanguageElement.Text, ClassificationType.Identifier);
+        private static readonly TerminalSymbol s_text = new TerminalSymbol(LanguageElement.Text, ClassificationType.Identifier);
 
         public override IEnumerable<LexerToken> Tokenize(string lineText)
         {
-            yield return new LexerToken(Text, lineText.Length);
+            yield return new LexerToken(s_text, lineText.Length);
         }
 
         public override IEnumerable<NodeDiagnostic> Parse(TextDocumentSnapshot snapshot)
@@ -95,16 +95,16 @@ public class TokenTests
         TextDocument document = Create("if  x;\r\n\r\nend");
         TextDocumentSnapshot snapshot = document.CurrentSnapshot;
         var tags = document.CreateTagAggregator<IClassificationTag>()
-            .GetTags(new NormalizedSnapshotSpanCollection(new[] { new SnapshotSpan(snapshot, 0, snapshot.Length) })).ToList();
+            .GetTags(new NormalizedSnapshotSpanCollection(new SnapshotSpan[] { new SnapshotSpan(snapshot, 0, snapshot.Length) })).ToList();
 
-        Assert.Equal(new[] { "if", "  ", "x", ";", "end" }, tags.Select(t => snapshot.GetText(t.Span.Offset, t.Span.TextSpan.Length)));
+        Assert.Equal(new string[] { "if", "  ", "x", ";", "end" }, tags.Select(t => snapshot.GetText(t.Span.Offset, t.Span.TextSpan.Length)));
         Assert.Equal(ClassificationType.Whitespace, tags[1].Tag.ClassificationType);
         Assert.Equal(ClassificationType.PlainText.Key, tags[0].Tag.ClassificationTypeKey);
 
         // only the tokens of a span of the second line's text
         SnapshotLineInfo line = snapshot.LineFromIndex(2);
         Assert.Single(document.CreateTagAggregator<IClassificationTag>()
-            .GetTags(new NormalizedSnapshotSpanCollection(new[] { new SnapshotSpan(snapshot, line.OverallOffset, line.TextLength) })));
+            .GetTags(new NormalizedSnapshotSpanCollection(new SnapshotSpan[] { new SnapshotSpan(snapshot, line.OverallOffset, line.TextLength) })));
     }
 
     [Fact]
@@ -124,7 +124,7 @@ public class TokenTests
         TextDocumentSnapshot snapshot = document.CurrentSnapshot;
         SnapshotLineInfo second = snapshot.LineFromIndex(1);
         var tags = document.CreateTagAggregator<IDiagnosticTag>()
-            .GetTags(new NormalizedSnapshotSpanCollection(new[] { new SnapshotSpan(snapshot, second.OverallOffset, second.Length) })).ToList();
+            .GetTags(new NormalizedSnapshotSpanCollection(new SnapshotSpan[] { new SnapshotSpan(snapshot, second.OverallOffset, second.Length) })).ToList();
 
         ITagSpan<IDiagnosticTag> tag = Assert.Single(tags);
         Assert.Equal(new TextSpan(9, 1), tag.Span.TextSpan);

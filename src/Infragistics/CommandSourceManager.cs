@@ -11,7 +11,7 @@ namespace Infragistics
 	{
 		#region Member Variables
 
-		private static readonly List<WeakReference> _commands = new List<WeakReference>();
+		private static readonly List<WeakReference> s_commands = new List<WeakReference>();
 
 		#endregion //Member Variables
 
@@ -25,11 +25,11 @@ namespace Infragistics
 		{
 			List<SyntaxEditorCommand> commands = new List<SyntaxEditorCommand>();
 
-			lock (_commands)
+			lock (s_commands)
 			{
-				_commands.RemoveAll(r => !r.IsAlive);
+				s_commands.RemoveAll(r => !r.IsAlive);
 
-				foreach (WeakReference reference in _commands)
+				foreach (WeakReference reference in s_commands)
 				{
 					SyntaxEditorCommand command = reference.Target as SyntaxEditorCommand;
 					if (command != null && commandType.IsInstanceOfType(command))
@@ -43,8 +43,8 @@ namespace Infragistics
 
 		internal static void Register(SyntaxEditorCommand command)
 		{
-			lock (_commands)
-				_commands.Add(new WeakReference(command));
+			lock (s_commands)
+				s_commands.Add(new WeakReference(command));
 		}
 
 		#endregion //Methods

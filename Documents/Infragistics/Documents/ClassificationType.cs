@@ -48,7 +48,7 @@ namespace Infragistics.Documents
     {
         #region Member Variables
 
-        private static readonly Dictionary<Classification, ClassificationType> _builtIn = new Dictionary<Classification, ClassificationType>();
+        private static readonly Dictionary<Classification, ClassificationType> s_builtIn = new Dictionary<Classification, ClassificationType>();
 
         private readonly string _key;
 
@@ -59,7 +59,7 @@ namespace Infragistics.Documents
         static ClassificationType()
         {
             foreach (Classification classification in System.Enum.GetValues(typeof(Classification)))
-                _builtIn[classification] = new ClassificationType(classification.ToString());
+                s_builtIn[classification] = new ClassificationType(classification.ToString());
         }
 
         /// <summary>
@@ -76,31 +76,31 @@ namespace Infragistics.Documents
         #region Properties
 
         /// <summary>Returns the default classification type.</summary>
-        public static ClassificationType Default { get { return _builtIn[Classification.Default]; } }
+        public static ClassificationType Default { get { return s_builtIn[Classification.Default]; } }
 
         /// <summary>Returns the classification type of error diagnostics.</summary>
-        public static ClassificationType DiagnosticError { get { return _builtIn[Classification.DiagnosticError]; } }
+        public static ClassificationType DiagnosticError { get { return s_builtIn[Classification.DiagnosticError]; } }
 
         /// <summary>Returns the classification type of information diagnostics.</summary>
-        public static ClassificationType DiagnosticInformation { get { return _builtIn[Classification.DiagnosticInformation]; } }
+        public static ClassificationType DiagnosticInformation { get { return s_builtIn[Classification.DiagnosticInformation]; } }
 
         /// <summary>Returns the classification type of warning diagnostics.</summary>
-        public static ClassificationType DiagnosticWarning { get { return _builtIn[Classification.DiagnosticWarning]; } }
+        public static ClassificationType DiagnosticWarning { get { return s_builtIn[Classification.DiagnosticWarning]; } }
 
         /// <summary>Returns the classification type of identifiers.</summary>
-        public static ClassificationType Identifier { get { return _builtIn[Classification.Identifier]; } }
+        public static ClassificationType Identifier { get { return s_builtIn[Classification.Identifier]; } }
 
         /// <summary>Returns the classification type of keywords.</summary>
-        public static ClassificationType Keyword { get { return _builtIn[Classification.Keyword]; } }
+        public static ClassificationType Keyword { get { return s_builtIn[Classification.Keyword]; } }
 
         /// <summary>Returns the classification type of the text of the <see cref="Parsing.PlainTextLanguage"/>.</summary>
-        public static ClassificationType PlainText { get { return _builtIn[Classification.PlainText]; } }
+        public static ClassificationType PlainText { get { return s_builtIn[Classification.PlainText]; } }
 
         /// <summary>Returns the classification type used when none is known.</summary>
-        public static ClassificationType Undefined { get { return _builtIn[Classification.Undefined]; } }
+        public static ClassificationType Undefined { get { return s_builtIn[Classification.Undefined]; } }
 
         /// <summary>Returns the classification type of whitespace.</summary>
-        public static ClassificationType Whitespace { get { return _builtIn[Classification.Whitespace]; } }
+        public static ClassificationType Whitespace { get { return s_builtIn[Classification.Whitespace]; } }
 
         /// <summary>
         /// Returns the unique key of the classification type.
@@ -116,7 +116,7 @@ namespace Infragistics.Documents
         /// </summary>
         public static ClassificationType FromClassification(Classification classification)
         {
-            return _builtIn[classification];
+            return s_builtIn[classification];
         }
 
         #endregion //Methods

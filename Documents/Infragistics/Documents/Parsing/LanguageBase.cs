@@ -117,8 +117,8 @@ namespace Infragistics.Documents.Parsing
     {
         #region Member Variables
 
-        private static readonly TerminalSymbol WhitespaceSymbol = new TerminalSymbol(LanguageElement.LineWhitespace, ClassificationType.Whitespace);
-        private static readonly TerminalSymbol TextSymbol = new TerminalSymbol(LanguageElement.Text, ClassificationType.PlainText);
+        private static readonly TerminalSymbol s_whitespaceSymbol = new TerminalSymbol(LanguageElement.LineWhitespace, ClassificationType.Whitespace);
+        private static readonly TerminalSymbol s_textSymbol = new TerminalSymbol(LanguageElement.Text, ClassificationType.PlainText);
 
         #endregion //Member Variables
 
@@ -138,7 +138,7 @@ namespace Infragistics.Documents.Parsing
                 while (i < lineText.Length && GetCharKind(lineText[i]) == kind)
                     i++;
 
-                yield return new LexerToken(kind == 0 ? WhitespaceSymbol : TextSymbol, i - start);
+                yield return new LexerToken(kind == 0 ? s_whitespaceSymbol : s_textSymbol, i - start);
             }
         }
 
