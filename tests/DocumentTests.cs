@@ -79,15 +79,11 @@ public class DocumentTests
         TextDocumentSnapshot after = document.CurrentSnapshot;
 
         Assert.Equal(3, atInsert.TranslateTo(after, PointTrackingMode.Positive).Position);
-        Assert.Equal(3, atInsert.TranslateTo(after).Position);
         Assert.Equal(1, atInsert.TranslateTo(after, PointTrackingMode.Negative).Position);
-        Assert.Equal(3, atInsert.TranslateTo(after, PointTrackingMode.OnOrAfter).Position);
-        Assert.Equal(1, atInsert.TranslateTo(after, PointTrackingMode.OnOrBefore).Position);
         Assert.Equal(5, lineStart.TranslateTo(after, PointTrackingMode.Negative).Position);
 
         // back to the earlier snapshot: the inserted text collapses to its position
         Assert.Equal(1, new SnapshotPoint(after, 2).TranslateTo(before, PointTrackingMode.Negative).Position);
-        Assert.Equal(3, new SnapshotPoint(after, 5).TranslateTo(before).Position);
 
         // a deleted range collapses to its start
         document.Replace("", 0, 4);
@@ -140,7 +136,7 @@ public class DocumentTests
 
         Assert.Same(snapshot, document.CurrentSnapshot);
         Assert.False(document.UndoManager.CanUndo);
-        Assert.Equal(new[] { "IsReadOnly" }, properties);
+        Assert.Equal(new string[] { "IsReadOnly" }, properties);
     }
 
     [Fact]

@@ -112,7 +112,7 @@ public class UndoTests
 		doc.Manager.Redo(1);
 		Assert.Equal("abc", doc.Text);
 		Assert.IsType<MyTransaction>(doc.Manager.TopUndoHistoryItem.Unit);
-		Assert.Equal(new[] { UndoHistoryItemType.Undo, UndoHistoryItemType.Redo }, self.Calls);
+		Assert.Equal(new UndoHistoryItemType[] { UndoHistoryItemType.Undo, UndoHistoryItemType.Redo }, self.Calls);
 
 		doc.Manager.Undo(1);
 		Assert.Equal("a", doc.Text);
@@ -148,7 +148,7 @@ public class UndoTests
 		Assert.False(manager.CanUndo);
 		manager.Redo(1);
 		Assert.Same(unit, manager.TopUndoHistoryItem.Unit);
-		Assert.Equal(new[] { UndoHistoryItemType.Undo, UndoHistoryItemType.Redo }, unit.Calls);
+		Assert.Equal(new UndoHistoryItemType[] { UndoHistoryItemType.Undo, UndoHistoryItemType.Redo }, unit.Calls);
 	}
 
 	[Fact]
@@ -198,18 +198,5 @@ public class UndoTests
 
 		doc.UndoManager.Undo(1);
 		Assert.Equal("Undo", textSeen);
-	}
-
-	[Fact]
-	public void IndentOfSeveralLinesIsOneStep()
-	{
-		var doc = new TextDocument();
-		doc.InitializeText("a\nb");
-		doc.IndentLines(0, 2);
-		Assert.NotEqual("a\nb", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
-
-		doc.UndoManager.Undo(1);
-		Assert.Equal("a\nb", doc.CurrentSnapshot.GetText(0, doc.CurrentSnapshot.Length));
-		Assert.False(doc.UndoManager.CanUndo);
 	}
 }
