@@ -133,11 +133,14 @@ namespace Infragistics.Controls.Editors
 			{
 				_viewTextArea.Children.Remove(adornmentLayerToRemove);
 			}
+
+			this.Layers.Remove(adornmentLayerToRemove.AdornmentLayerInfo);
 		}
 
 		internal void RemoveAllAdornmentLayers()
 		{
 			_viewTextArea.Children.Clear();
+			this.Layers.Clear();
 		}
 
 		internal void VerifyLayers()

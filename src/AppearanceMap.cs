@@ -200,8 +200,7 @@ namespace Infragistics.Controls.Editors
         protected void RemoveAll()
         {
             this.Map.Clear();
-            if (this.MappingsChanged != null)
-                this.MappingsChanged(this, EventArgs.Empty);
+            this.OnMappingsChanged(EventArgs.Empty);
         }
         #endregion //RemoveAll
         

@@ -570,7 +570,7 @@ namespace Infragistics.Controls.Editors
 
         internal void MoveToNextLineStart()
         {
-            this.Move(1, -this.TextLocation.Character, false, true);
+            this.Move(1, int.MinValue, false, true);
         }
 
         internal void MoveToPreviousLineEnd()
@@ -580,7 +580,7 @@ namespace Infragistics.Controls.Editors
 
         internal void MoveToPreviousLineStart()
         {
-            this.Move(-1, -this.TextLocation.Character, false, true);
+            this.Move(-1, int.MinValue, false, true);
         }
 
         internal void OnAmbientPropertyChanged()
@@ -630,9 +630,9 @@ namespace Infragistics.Controls.Editors
 
             if (characterPositionsToMove != 0)
             {
-                newCharacterPosition = Math.Min(
+                newCharacterPosition = (int)Math.Min(
                     newLine.SnapshotLineInfo.TextLength,
-                    Math.Max(0, textLocation.Character + characterPositionsToMove));
+                    Math.Max(0, (long)textLocation.Character + characterPositionsToMove));
 
                 this.PreferredCharacterPosition = newCharacterPosition;
             }
@@ -764,7 +764,7 @@ namespace Infragistics.Controls.Editors
 			this.Height = measure.Height + 2;
 
 			// If we are in overtype or the selection is non-empty then use a suitable width
-            if (this.SyntaxEditor.TextUpdateMode == EditorDocumentViewTextUpdateMode.Insert || this.DocumentView.SelectionLength > 1)
+            if (this.SyntaxEditor.TextUpdateMode == EditorDocumentViewTextUpdateMode.Insert || this.DocumentView.SelectionLength > 0)
             {
                 this.Width = 1;
                 return;

@@ -212,12 +212,13 @@ namespace Infragistics.Controls.Editors
                             {
                                 // Grab the appearances in the sequence that they were added to the dictionary.
                                 // When merging, the ct2 passed to MergeAppearance overwrites any existing properties with the same name in ct1
+                                aggregatedAppearance = null;
                                 foreach (var tag in tagsForTokens[key])
                                 {
 
                                     activeMap = resolvedMap;
                                     initialCT = ResolveClassificationType(tag.Tag, activeMap);
-                                    aggregatedAppearance = activeMap.GetAppearance(initialCT);
+                                    aggregatedAppearance = aggregatedAppearance != null ? aggregatedAppearance.MergeAppearance(activeMap.GetAppearance(initialCT)) : activeMap.GetAppearance(initialCT);
 
                                     ClassificationAppearanceTag cat = tag.Tag as ClassificationAppearanceTag;
 
@@ -293,6 +294,7 @@ namespace Infragistics.Controls.Editors
 
             translatedLines = new List<DocumentViewLine>(visibleLines.Count);
 
+            double newLineTop = 0;
             for(int i = 0; i < visibleLines.Count; i++)
             {
                 DocumentViewLine line = visibleLines[i];
@@ -303,9 +305,10 @@ namespace Infragistics.Controls.Editors
                         translatedLines.Add(line);
 
                         line.LayoutChangeType = EditorDocumentViewLayoutChangeType.Translated;
-                        line.LayoutTranslationOffset = (line.Bounds.Top - existingLines[line.SnapshotLineInfo].Bounds.Top);
+                        line.LayoutTranslationOffset = (newLineTop - existingLines[line.SnapshotLineInfo].Bounds.Top);
                     }
                 }
+                newLineTop += line.AssociatedVisual.HeightWithMargins;
             }
 
             newOrReformattedLines = new List<DocumentViewLine>(visibleLines.Count);

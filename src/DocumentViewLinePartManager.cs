@@ -455,7 +455,9 @@ namespace Infragistics.Controls.Editors
 				this._flowDirection,
 				appearance.Typeface,
 				appearance.FontSize,
-				appearance.Foreground
+				appearance.Foreground,
+				null,
+				appearance.TextFormattingMode
 				);
 			if (appearance.FontItalic)
 				ft.SetFontStyle(System.Windows.FontStyles.Italic);

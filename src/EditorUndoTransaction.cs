@@ -54,7 +54,7 @@ namespace Infragistics.Controls.Editors
         {
             get
             {
-                return _document;
+                return CoreUtilities.GetWeakReferenceTargetSafe(_document);
             }
         }
 

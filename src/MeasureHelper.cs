@@ -299,7 +299,9 @@ namespace Infragistics.Controls.Editors
                 System.Windows.FlowDirection.LeftToRight,
                 this.Typeface,
                 _fontSize,
-                DummyBrush);
+                DummyBrush,
+                null,
+                _textFormattingMode);
 
             if (_fontItalic)
                 info.SetFontStyle(FontStyles.Italic);

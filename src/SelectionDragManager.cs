@@ -93,7 +93,7 @@ namespace Infragistics.Controls.Editors
 			{
                 _activeDocumentView.Caret.SetSnapshotPoint(_activeViewCaretPositionAtStartOfDrag, false);
                 UpdateCaretVisibilityForSelectionDrag(null, false);
-				_isDragInProgress = false;
+				this.IsDragInProgress = false;
                 _activeDocumentView = null;
                 _activeViewSelectionManager = null;
 

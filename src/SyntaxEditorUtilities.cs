@@ -66,11 +66,13 @@ namespace Infragistics.Controls.Editors
                 }
                 else
                 {
+                    sb.Append(sourceText, location, pos - location);
+                    charPosition += pos - location;
 
-                    int spaceCount = tabSize - (startCharPos % tabSize);
+                    int spaceCount = tabSize - ((startCharPos + charPosition) % tabSize);
                     sb.Append("".PadRight(spaceCount));
                     charPosition += spaceCount;
-                    location++;
+                    location = pos + 1;
                     continue;
                 }
             }
@@ -632,7 +634,7 @@ namespace Infragistics.Controls.Editors
                 }
                 else
                 {
-                    column += tabSize - (column % tabSize) + 1;
+                    column += tabSize - ((column - 1) % tabSize);
                 }
             }
             return column;

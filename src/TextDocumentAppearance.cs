@@ -32,6 +32,8 @@ namespace Infragistics.Controls.Editors
         Brush _background;
         Brush _backgroundAmbient;
 
+        TextFormattingMode _textFormattingMode;
+
         MeasureHelper _measureHelper;
 
         [ThreadStatic]
@@ -212,8 +214,12 @@ namespace Infragistics.Controls.Editors
 		/// </summary>
 		public TextFormattingMode TextFormattingMode
 		{
-			get;
-			set;
+			get { return _textFormattingMode; }
+			set
+			{
+				_textFormattingMode = value;
+				_measureHelper = null;
+			}
 		}
 		#endregion //TextFormattingMode
 
@@ -335,12 +341,14 @@ namespace Infragistics.Controls.Editors
         {
             get
             {
-                if (s_measureHelpersCache == null || (s_measureHelpersCache.IsAlive == false))
+                Dictionary<string, MeasureHelper> measureHelpersCache = Infragistics.CoreUtilities.GetWeakReferenceTargetSafe(s_measureHelpersCache) as Dictionary<string, MeasureHelper>;
+                if (measureHelpersCache == null)
                 {
-                    s_measureHelpersCache = new WeakReference(new Dictionary<string, MeasureHelper>(5));
+                    measureHelpersCache = new Dictionary<string, MeasureHelper>(5);
+                    s_measureHelpersCache = new WeakReference(measureHelpersCache);
                 }
 
-                return Infragistics.CoreUtilities.GetWeakReferenceTargetSafe(s_measureHelpersCache) as Dictionary<string, MeasureHelper>;
+                return measureHelpersCache;
 
             }
         }
@@ -362,17 +370,19 @@ namespace Infragistics.Controls.Editors
 					sb.Append( this.FontSize.ToString());
 					sb.Append( (this.FontBold == true) ? "1" : "0");
 					sb.Append( (this.FontItalic == true) ? "1" : "0");
+					sb.Append( this.TextFormattingMode);
 
 					string key = sb.ToString();
+					Dictionary<string, MeasureHelper> measureHelpersCache = TextDocumentAppearance.MeasureHelpersCache;
 
-					if ( TextDocumentAppearance.MeasureHelpersCache.ContainsKey( key ))
+					if ( measureHelpersCache.ContainsKey( key ))
 					{
-						this._measureHelper = TextDocumentAppearance.MeasureHelpersCache[key];
+						this._measureHelper = measureHelpersCache[key];
 					}
 					else
 					{
 						MeasureHelper MeasureHelper = new MeasureHelper( FontBold, FontItalic, FontFamily, FontSize, TextFormattingMode );
-						TextDocumentAppearance.MeasureHelpersCache.Add( key, MeasureHelper );
+						measureHelpersCache.Add( key, MeasureHelper );
 						this._measureHelper = MeasureHelper;
 					}
 				}
@@ -408,6 +418,13 @@ namespace Infragistics.Controls.Editors
 		{
 			TextDocumentAppearance appearance = new TextDocumentAppearance();
 			TextDocumentAppearance.SetPropertiesHelper(appearance, fromAppearance);
+			appearance._fontBoldAmbient = fromAppearance._fontBoldAmbient;
+			appearance._fontItalicAmbient = fromAppearance._fontItalicAmbient;
+			appearance._fontSizeAmbient = fromAppearance._fontSizeAmbient;
+			appearance._fontFamilyAmbient = fromAppearance._fontFamilyAmbient;
+			appearance._foregroundAmbient = fromAppearance._foregroundAmbient;
+			appearance._backgroundAmbient = fromAppearance._backgroundAmbient;
+			appearance.TextFormattingMode = fromAppearance.TextFormattingMode;
 			return appearance;
 		}
 

@@ -254,6 +254,9 @@ namespace Infragistics.Controls.Editors
 					
 					bool shiftCtrl = PresentationUtilities.IsModifierPressed( ModifierKeys.Control | ModifierKeys.Shift );
 
+					if ( document == null )
+						return;
+
 					TextDocumentSnapshot currentSnapshot = document.CurrentSnapshot;
 
 					if ( ctrl )

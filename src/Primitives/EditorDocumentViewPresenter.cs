@@ -1042,7 +1042,8 @@ namespace Infragistics.Controls.Editors.Primitives
 
 		private void OnCustomMarginVersionChanged()
 		{
-			this.VerifyCustomMargins();
+			if (_leftMarginArea != null)
+				this.VerifyCustomMargins();
 		}
 
 		#endregion //OnCustomMarginVersionChanged        
@@ -1051,7 +1052,8 @@ namespace Infragistics.Controls.Editors.Primitives
 
 		private void OnZoomLevelChanged()
 		{
-			this.SyncZoomLevel();
+			if (_textAreaScaleTransform != null)
+				this.SyncZoomLevel();
 		}
 
 		#endregion //OnZoomLevelChanged

@@ -161,7 +161,7 @@ namespace Infragistics.Controls.Editors.Primitives
 		{
 			double lineOffset = this.DocumentView.HorizontalLineOffset;
 
-			return pointRelativeToTextArea.X >= lineOffset && pointRelativeToTextArea.X <= this.ActualWidth;
+			return pointRelativeToTextArea.X >= lineOffset && pointRelativeToTextArea.X <= lineOffset + this.ActualWidth;
 		}
 
 		internal bool ContainsY(Point pointRelativeToTextArea)

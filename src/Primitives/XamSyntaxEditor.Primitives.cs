@@ -358,6 +358,12 @@ namespace Infragistics.Controls.Editors.Primitives
 				_syntaxEditor.SplitStatusInternal = EditorDocumentViewSplitStatus.NotSplit;
 			}
 
+			if (_dragOperationOrientation == Orientation.Horizontal && this.HorizontalSplitterPosition <= MIN_SPLITTER_PERCENTAGE)
+			{
+				this.HorizontalSplitterPosition = 0;
+				_syntaxEditor.SplitStatusInternal = EditorDocumentViewSplitStatus.NotSplit;
+			}
+
 			// The splitter should only be collapsed when its drag operation ends
 			if(_dragOperationOrientation == Orientation.Vertical && this.VerticalSplitterPosition == 0)
 				_syntaxEditor.VerticalSplitterVisibility = Visibility.Collapsed;

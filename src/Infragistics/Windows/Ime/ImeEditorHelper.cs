@@ -527,6 +527,7 @@ namespace Infragistics.Windows.Ime
 
                     resultChars = null;
                     combinedString = new string(compositionChars);
+                    ResolveCaretOffset(caretOffset, clauseCharsAttributes, combinedString.Length);
 
                     if (compositionChars == null)
                     {
@@ -729,7 +730,7 @@ namespace Infragistics.Windows.Ime
                 if (combinedString != null)
                 {
                     _caretOffsetResolved = 1;
-
+                    this.ImeEditor.InsertText(this.ImeEditor.SelectionStart, combinedString, true, ImeClauseAdornmentStyle.None);
                 }
 
 
