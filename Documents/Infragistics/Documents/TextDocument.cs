@@ -217,9 +217,12 @@ namespace Infragistics.Documents
             {
                 List<NodeDiagnostic> diagnostics = await Task.Run(() => new List<NodeDiagnostic>(language.Parse(snapshot))).ConfigureAwait(false);
                 Tuple<TextDocumentSnapshot, List<NodeDiagnostic>> result = _parseResult;
+                Tuple<TextDocumentSnapshot, List<NodeDiagnostic>> parsed = Tuple.Create(snapshot, diagnostics);
 
-                if (result == null || result.Item1.Version.VersionNumber <= snapshot.Version.VersionNumber)
-                    _parseResult = Tuple.Create(snapshot, diagnostics);
+                // keep the newest result even when another parse ends at the same time
+                while ((result == null || result.Item1.Version.VersionNumber <= snapshot.Version.VersionNumber)
+                    && Interlocked.CompareExchange(ref _parseResult, parsed, result) != result)
+                    result = _parseResult;
             }
             finally
             {
