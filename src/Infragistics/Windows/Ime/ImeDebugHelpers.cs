@@ -25,17 +25,17 @@ namespace Infragistics.Windows.Ime
 
 			switch (message)
 			{
-				case 0x010D: name = "WM_IME_STARTCOMPOSITION"; break;
-				case 0x010E: name = "WM_IME_ENDCOMPOSITION"; break;
-				case 0x010F: name = "WM_IME_COMPOSITION"; break;
-				case 0x0281: name = "WM_IME_SETCONTEXT"; break;
-				case 0x0282: name = "WM_IME_NOTIFY"; break;
-				case 0x0283: name = "WM_IME_CONTROL"; break;
-				case 0x0284: name = "WM_IME_COMPOSITIONFULL"; break;
-				case 0x0285: name = "WM_IME_SELECT"; break;
-				case 0x0286: name = "WM_IME_CHAR"; break;
-				case 0x0290: name = "WM_IME_KEYDOWN"; break;
-				case 0x0291: name = "WM_IME_KEYUP"; break;
+				case ImeEditorHelper.WM_IME_STARTCOMPOSITION: name = "WM_IME_STARTCOMPOSITION"; break;
+				case ImeEditorHelper.WM_IME_ENDCOMPOSITION: name = "WM_IME_ENDCOMPOSITION"; break;
+				case ImeEditorHelper.WM_IME_COMPOSITION: name = "WM_IME_COMPOSITION"; break;
+				case ImeEditorHelper.WM_IME_SETCONTEXT: name = "WM_IME_SETCONTEXT"; break;
+				case ImeEditorHelper.WM_IME_NOTIFY: name = "WM_IME_NOTIFY"; break;
+				case ImeEditorHelper.WM_IME_CONTROL: name = "WM_IME_CONTROL"; break;
+				case ImeEditorHelper.WM_IME_COMPOSITIONFULL: name = "WM_IME_COMPOSITIONFULL"; break;
+				case ImeEditorHelper.WM_IME_SELECT: name = "WM_IME_SELECT"; break;
+				case ImeEditorHelper.WM_IME_CHAR: name = "WM_IME_CHAR"; break;
+				case ImeEditorHelper.WM_IME_KEYDOWN: name = "WM_IME_KEYDOWN"; break;
+				case ImeEditorHelper.WM_IME_KEYUP: name = "WM_IME_KEYUP"; break;
 				default: name = "0x" + message.ToString("X4"); break;
 			}
 

@@ -39,18 +39,18 @@ namespace Infragistics.Windows.Ime
         private const int WM_INPUTLANGCHANGE = 0x0051;
         private const int WM_KEYDOWN = 0x0100;
         private const int WM_KEYUP = 0x0101;
-        private const int WM_IME_STARTCOMPOSITION = 0x010D;
-        private const int WM_IME_ENDCOMPOSITION = 0x010E;
-        private const int WM_IME_COMPOSITION = 0x010F;
+        internal const int WM_IME_STARTCOMPOSITION = 0x010D;
+        internal const int WM_IME_ENDCOMPOSITION = 0x010E;
+        internal const int WM_IME_COMPOSITION = 0x010F;
         private const int WM_LBUTTONDOWN = 0x0201;
-        private const int WM_IME_SETCONTEXT = 0x0281;
-        private const int WM_IME_NOTIFY = 0x0282;
-        private const int WM_IME_CONTROL = 0x0283;
-        private const int WM_IME_COMPOSITIONFULL = 0x0284;
-        private const int WM_IME_SELECT = 0x0285;
-        private const int WM_IME_CHAR = 0x0286;
-        private const int WM_IME_KEYDOWN = 0x0290;
-        private const int WM_IME_KEYUP = 0x0291;
+        internal const int WM_IME_SETCONTEXT = 0x0281;
+        internal const int WM_IME_NOTIFY = 0x0282;
+        internal const int WM_IME_CONTROL = 0x0283;
+        internal const int WM_IME_COMPOSITIONFULL = 0x0284;
+        internal const int WM_IME_SELECT = 0x0285;
+        internal const int WM_IME_CHAR = 0x0286;
+        internal const int WM_IME_KEYDOWN = 0x0290;
+        internal const int WM_IME_KEYUP = 0x0291;
 
         private const int IMN_OPENCANDIDATE = 0x0005;
 
