@@ -776,7 +776,7 @@ namespace Infragistics.Controls.Editors
 
             if (this.SnapshotPoint.Position < snapshot.Length)
             {
-				string text = ((Documents.TextDocument)this.DocumentView.Document).CurrentSnapshot.GetText(this.SnapshotPoint.Position, 1);
+				string text = this.DocumentView.Document.CurrentSnapshot.GetText(this.SnapshotPoint.Position, 1);
 
 				Size tmpSize = appearance.GetStringSize(text);
 

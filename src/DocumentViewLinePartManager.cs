@@ -180,8 +180,7 @@ namespace Infragistics.Controls.Editors
 
 			// Set the width of the part info immediately to the measured size of the text.
 			// Later on, when the part infos are compressed, the formatted text of merged part infos is rebuilt.
-			FormattedText formattedText = GetFormattedTextHelper(partInfo);
-			partInfo.FormattedText = formattedText;
+			partInfo.FormattedText = GetFormattedTextHelper(partInfo);
 			partInfo.Width = size.Value.Width;
 
 

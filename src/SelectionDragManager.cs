@@ -322,8 +322,7 @@ namespace Infragistics.Controls.Editors
 
 				_lastDragOverDocumentView = view;
 				EditorDocumentViewTextArea textArea = view.Presenter.TextArea;
-				Point pointInTextAreaCoordinates = this.TransformSyntaxEditorPointToTextAreaPoint(pointInSyntaxEditorCoordinates, textArea);;
-				_lastDragOverPointInTextAreaCoordinates = pointInTextAreaCoordinates;
+				_lastDragOverPointInTextAreaCoordinates = this.TransformSyntaxEditorPointToTextAreaPoint(pointInSyntaxEditorCoordinates, textArea);
 
 				if (view.Presenter.TextArea.IsPointInAnyAutoScrollArea(_lastDragOverPointInTextAreaCoordinates))
 				{

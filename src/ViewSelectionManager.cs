@@ -1704,8 +1704,6 @@ namespace Infragistics.Controls.Editors
             TextDocument document = documentView.Document;
             Caret caret = documentView.Caret;
 
-            bool move = moveUp;
-
             Point oldCaretPixelLocation = caret.PixelLocation;
             TextLocation newTextLocation;
 
@@ -1776,7 +1774,7 @@ namespace Infragistics.Controls.Editors
 
                 layoutChanged = (sender, args) =>
                     {
-                        this.MovePageUpDownHelper(move, select, restrictToCurrentPage, documentView, document, this, caret, oldCaretPixelLocation);
+                        this.MovePageUpDownHelper(moveUp, select, restrictToCurrentPage, documentView, document, this, caret, oldCaretPixelLocation);
                         documentView.LayoutChanged -= layoutChanged;
                     };
 
@@ -1785,7 +1783,7 @@ namespace Infragistics.Controls.Editors
             }
             else
             {
-                this.MovePageUpDownHelper(move, select, restrictToCurrentPage, documentView, document, this, caret, oldCaretPixelLocation);
+                this.MovePageUpDownHelper(moveUp, select, restrictToCurrentPage, documentView, document, this, caret, oldCaretPixelLocation);
             }
         }
 
