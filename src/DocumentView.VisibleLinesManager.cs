@@ -83,13 +83,13 @@ namespace Infragistics.Controls.Editors
             IEnumerator<SnapshotLineInfo> linesEnumerator = null;
 
             ObservableCollectionExtended<DocumentViewLine> visibleLines = _visibleLines;
-            DocumentViewLineCollection reader = _visibleLinesReadOnly;
+            DocumentViewLineCollection visibleLinesReadOnly = _visibleLinesReadOnly;
 
             int firstLineNumber = this.GetValidLineNumber(view.FirstVisibleLineNumber);
             Dictionary<SnapshotLineInfo, DocumentViewLine> existingLines = GetDictionaryOfLinesFromCollection(visibleLines);
             List<DocumentViewLine> previouslyVisibleLines = new List<DocumentViewLine>(visibleLines);
 
-            reader.HeightOfVisibleLineArea = availableSize.Height;
+            visibleLinesReadOnly.HeightOfVisibleLineArea = availableSize.Height;
 
             if (doc == null || _forceVisibleLinesRebuildOnNextLayoutPass)
             {
@@ -119,7 +119,7 @@ namespace Infragistics.Controls.Editors
             if (snapshot != null)
                 linesEnumerator = snapshot.GetLines(firstLineNumber, false).GetEnumerator();
 
-            reader.TotalLength = reader.TotalTextLength = 0;
+            visibleLinesReadOnly.TotalLength = visibleLinesReadOnly.TotalTextLength = 0;
             visibleLines.BeginUpdate();
             visibleLines.Clear();
 
@@ -160,15 +160,15 @@ namespace Infragistics.Controls.Editors
                 visibleLines.Add(documentViewLine);
                 newLines.Add(documentViewLine.SnapshotLineInfo, documentViewLine);
 
-                LineElementProxy script;
+                LineElementProxy elementProxy;
 
                 if (documentViewLine.AssociatedElement == null)
                 {
-                    script = new LineElementProxy(documentViewLine, CultureInfo.CurrentUICulture, editor.FlowDirection, tabExtent, resolvedMap.GetAppearance(ClassificationType.Keyword));
+                    elementProxy = new LineElementProxy(documentViewLine, CultureInfo.CurrentUICulture, editor.FlowDirection, tabExtent, resolvedMap.GetAppearance(ClassificationType.Keyword));
 
                     if (lineInfo.TokenCount == 1 && SyntaxEditorUtilities.ContainsOnlyNewLineChars(lineInfo.GetTokenAtIndex(0, true)))
                     {
-                        script.AddText("", resolvedMap.GetAppearance(ClassificationType.Whitespace));
+                        elementProxy.AddText("", resolvedMap.GetAppearance(ClassificationType.Whitespace));
                     }
                     else
                     {
@@ -237,24 +237,24 @@ namespace Infragistics.Controls.Editors
 
                                 }
                             }
-                            script.AddText(text, aggregatedAppearance);
+                            elementProxy.AddText(text, aggregatedAppearance);
                         }
                     }
 
-                    script.FinalizeContent();
+                    elementProxy.FinalizeContent();
 
-                    textAdornmentLayer.AddChild(script.Element);
-                    documentViewLine.AssociatedElement = script.Element;
-                    documentViewLine.ElementProxy = script;
+                    textAdornmentLayer.AddChild(elementProxy.Element);
+                    documentViewLine.AssociatedElement = elementProxy.Element;
+                    documentViewLine.ElementProxy = elementProxy;
 
                 }
                 else
                 {
-                    script = documentViewLine.ElementProxy;
+                    elementProxy = documentViewLine.ElementProxy;
                 }
 
 
-                Size lineSize = script.GetElementSize(new Size(double.PositiveInfinity, availableSize.Height));
+                Size lineSize = elementProxy.GetElementSize(new Size(double.PositiveInfinity, availableSize.Height));
 
                 heightProcessed += lineSize.Height;
 
@@ -262,10 +262,10 @@ namespace Infragistics.Controls.Editors
                 maxWidthProcessed = Math.Max(maxWidthProcessed, lineSize.Width);
 
                 this.UpdateLongestLinesCacheWithNewLine(lineInfo, lineSize.Width);
-                reader.WidthOfLongestLine = this.LongestLinesCache[this.LongestLinesCache.Count - 1].Item1;
-                reader.AverageVisibleLineHeight = Math.Max(keywordHeight, heightProcessed) / visibleLines.Count;
-                reader.TotalLength += lineInfo.Length;
-                reader.TotalTextLength += lineInfo.TextLength;
+                visibleLinesReadOnly.WidthOfLongestLine = this.LongestLinesCache[this.LongestLinesCache.Count - 1].Item1;
+                visibleLinesReadOnly.AverageVisibleLineHeight = Math.Max(keywordHeight, heightProcessed) / visibleLines.Count;
+                visibleLinesReadOnly.TotalLength += lineInfo.Length;
+                visibleLinesReadOnly.TotalTextLength += lineInfo.TextLength;
 
                 desiredSize = new Size(Math.Max(1, maxWidthProcessed), heightProcessed);
 
@@ -397,10 +397,10 @@ namespace Infragistics.Controls.Editors
             {
                 return classificationType;
             }
-            var str = tag.ClassificationTypeKey;
-            if (str != null)
+            var classificationTypeKey = tag.ClassificationTypeKey;
+            if (classificationTypeKey != null)
             {
-                classificationType = resolvedMap.GetClassificationType(str);
+                classificationType = resolvedMap.GetClassificationType(classificationTypeKey);
             }
             // Default to undefined if one is not specified.
             return (classificationType != null) ? classificationType : ClassificationType.Undefined;

@@ -97,9 +97,9 @@ namespace Infragistics.Controls.Editors
 #endregion // Properties
 
 		// Called to add Text and Whitespace (tabs and spaces).
-		internal void AddText(string whitespace, TextDocumentAppearance appearance)
+		internal void AddText(string text, TextDocumentAppearance appearance)
 		{
-			int length = whitespace.Length;
+			int length = text.Length;
 			int i = 0;
 
 			Size spaceSize = appearance.GetStringSize(SPACECHAR.ToString());
@@ -109,7 +109,7 @@ namespace Infragistics.Controls.Editors
 
 			while (i < length)
 			{
-				char c = whitespace[i];
+				char c = text[i];
 				switch (c)
 				{
 					case TABCHAR:
@@ -119,7 +119,7 @@ namespace Infragistics.Controls.Editors
 
 							DocumentViewLinePartInfo partInfo = new DocumentViewLinePartInfo(_viewLine,
 								DocumentViewLinePartType.Tab,
-								whitespace.Substring(i, 1),
+								text.Substring(i, 1),
 								_currentPixelLength,
 								appearance,
 								remainingWidthUntilNextModulus);
@@ -136,7 +136,7 @@ namespace Infragistics.Controls.Editors
 							// Gather up the spaces until we hit something else
 							int spaceCount = 1;
 							i++;
-							while (i < length && whitespace[i] == SPACECHAR)
+							while (i < length && text[i] == SPACECHAR)
 							{
 								i++;
 								spaceCount++;
@@ -153,16 +153,16 @@ namespace Infragistics.Controls.Editors
 							int count = 1;
 
 							i++;
-							while (i < length && IsWhitespace(whitespace[i]) == false)
+							while (i < length && IsWhitespace(text[i]) == false)
 							{
 								count++;
 								i++;
 							}
 
-							AddTextHelper(whitespace.Substring(startingIndex, count), appearance);
+							AddTextHelper(text.Substring(startingIndex, count), appearance);
 						}
 						break;
-				} // switch( whitespace[i] )
+				} // switch( text[i] )
 			} // While
 		}
 

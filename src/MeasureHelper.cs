@@ -231,17 +231,17 @@ namespace Infragistics.Controls.Editors
             }
 
             // non-fixed size font or Unicode string so use full measuring approach
-            bool measureString = this.IsFontFixedSize;
-            if (measureString)
-                measureString = !ContainsUnicodeCharacters(text);
+            bool canUseFixedCharacterSize = this.IsFontFixedSize;
+            if (canUseFixedCharacterSize)
+                canUseFixedCharacterSize = !ContainsUnicodeCharacters(text);
 
-            if (measureString && useCachedFixedCharacterSizeIfFontIsFixed)
+            if (canUseFixedCharacterSize && useCachedFixedCharacterSizeIfFontIsFixed)
             {
                 // Cache the fixed size calculation since this is such a common operation
                 return new Size(text.Length * this.FixedCharacterSize.Width, this.FixedCharacterSize.Height);
             }
 
-            if ((!measureString) && text.Length == 1)
+            if ((!canUseFixedCharacterSize) && text.Length == 1)
             {
                 char c = text[0];
                 if (c >= LOWCHAR
@@ -271,11 +271,11 @@ namespace Infragistics.Controls.Editors
 
         private static bool ContainsUnicodeCharacters(string text)
         {
-            string str = text.Trim();
+            string trimmedText = text.Trim();
             
-            for (int i = 0; i < str.Length; i++)
+            for (int i = 0; i < trimmedText.Length; i++)
             {
-                if (str[i] > 255)
+                if (trimmedText[i] > 255)
                     return true;
             }
 

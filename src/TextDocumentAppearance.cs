@@ -381,9 +381,9 @@ namespace Infragistics.Controls.Editors
 					}
 					else
 					{
-						MeasureHelper MeasureHelper = new MeasureHelper( FontBold, FontItalic, FontFamily, FontSize, TextFormattingMode );
-						measureHelpersCache.Add( key, MeasureHelper );
-						this._measureHelper = MeasureHelper;
+						MeasureHelper measureHelper = new MeasureHelper( FontBold, FontItalic, FontFamily, FontSize, TextFormattingMode );
+						measureHelpersCache.Add( key, measureHelper );
+						this._measureHelper = measureHelper;
 					}
 				}
 

@@ -250,7 +250,7 @@ namespace Infragistics.Controls.Editors
 				{
 					bool ctrl = PresentationUtilities.IsModifierPressed( ModifierKeys.Control );
 
-					bool noMods = PresentationUtilities.IsModifierPressed( ModifierKeys.Shift );
+					bool shift = PresentationUtilities.IsModifierPressed( ModifierKeys.Shift );
 					
 					bool shiftCtrl = PresentationUtilities.IsModifierPressed( ModifierKeys.Control | ModifierKeys.Shift );
 
@@ -266,7 +266,7 @@ namespace Infragistics.Controls.Editors
 					else
 					{
 						TextLocation nonWhitespaceLocation = SyntaxEditorUtilities.GetLocationOfFirstNonWhitespaceTokenOnLine(currentSnapshot, caret.TextLocation.Line);
-						if (noMods)
+						if (shift)
 						{
 							if (caret.TextLocation.Character == nonWhitespaceLocation.Character)
 								selectionManager.SelectToStartOfLine();
@@ -296,18 +296,18 @@ namespace Infragistics.Controls.Editors
 				{
 					bool ctrl = PresentationUtilities.IsModifierPressed( ModifierKeys.Control );
 
-					bool noMods = PresentationUtilities.IsModifierPressed( ModifierKeys.Shift );
+					bool shift = PresentationUtilities.IsModifierPressed( ModifierKeys.Shift );
 
 					bool shiftCtrl = PresentationUtilities.IsModifierPressed( ModifierKeys.Control | ModifierKeys.Shift );
 
-					if ( ctrl && !noMods )
+					if ( ctrl && !shift )
 					{
 						if ( selectionManager.SelectionLength > 0 )
 							selectionManager.CancelCurrentSelection(false);
 						
 						selectionManager.MoveToEndOfDocument();
 					}
-					else if ( !ctrl && noMods )
+					else if ( !ctrl && shift )
 					{
 						selectionManager.SelectToEndOfLine();
 					}

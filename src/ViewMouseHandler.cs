@@ -204,21 +204,21 @@ namespace Infragistics.Controls.Editors
 					TextLocation curSelectionStart = view.SelectionManager.SelectionStart.GetTextLocation();
 					TextLocation newSelectionEnd = view.TextLocationFromScreenPoint( this._mouseDownPointInTextAreaCoordinates );
 
-					TextSpan s1 = this.GetSpanOfWordOrTokenAtLocation( view.CurrentSnapshot, curSelectionStart, false );
-					TextSpan s2 = this.GetSpanOfWordOrTokenAtLocation( view.CurrentSnapshot, newSelectionEnd, false );
+					TextSpan selectionStartSpan = this.GetSpanOfWordOrTokenAtLocation( view.CurrentSnapshot, curSelectionStart, false );
+					TextSpan selectionEndSpan = this.GetSpanOfWordOrTokenAtLocation( view.CurrentSnapshot, newSelectionEnd, false );
 
-					if( ( s1 != TextSpan.Empty ) &&
-						( s2 != TextSpan.Empty ) )
+					if( ( selectionStartSpan != TextSpan.Empty ) &&
+						( selectionEndSpan != TextSpan.Empty ) )
 					{
 						if( SyntaxEditorUtilities.IsFirstTextLocationAfterSecondTextLocation( view.CurrentSnapshot, newSelectionEnd, curSelectionStart ) )
 						{
-							view.SelectionManager.SelectionStart = new SnapshotPoint( view.CurrentSnapshot, s1.Start );
-							view.SelectionManager.SelectionEnd = new SnapshotPoint( view.CurrentSnapshot, s2.End );
+							view.SelectionManager.SelectionStart = new SnapshotPoint( view.CurrentSnapshot, selectionStartSpan.Start );
+							view.SelectionManager.SelectionEnd = new SnapshotPoint( view.CurrentSnapshot, selectionEndSpan.End );
 						}
 						else
 						{
-							view.SelectionManager.SelectionStart = new SnapshotPoint( view.CurrentSnapshot, s2.Start );
-							view.SelectionManager.SelectionEnd = new SnapshotPoint( view.CurrentSnapshot, s1.End );
+							view.SelectionManager.SelectionStart = new SnapshotPoint( view.CurrentSnapshot, selectionEndSpan.Start );
+							view.SelectionManager.SelectionEnd = new SnapshotPoint( view.CurrentSnapshot, selectionStartSpan.End );
 						}
 						return;
 					}

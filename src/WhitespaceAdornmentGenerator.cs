@@ -145,10 +145,10 @@ namespace Infragistics.Controls.Editors
 
 			_adornmentCanvas = new Canvas( );
 
-			EditorDocumentViewTextArea canvas = _documentView.Presenter.TextArea;
+			EditorDocumentViewTextArea textArea = _documentView.Presenter.TextArea;
 
-			_adornmentCanvas.Width = null == canvas ? 0 : canvas.ActualWidth;
-			_adornmentCanvas.Height = null == canvas ? 0 : canvas.ActualHeight;
+			_adornmentCanvas.Width = null == textArea ? 0 : textArea.ActualWidth;
+			_adornmentCanvas.Height = null == textArea ? 0 : textArea.ActualHeight;
 
 			_adornmentInfo = this.AdornmentLayer.AddAdornment( _adornmentCanvas, new Point( 0, 0 ), null );
 

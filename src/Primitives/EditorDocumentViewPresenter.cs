@@ -42,9 +42,9 @@ namespace Infragistics.Controls.Editors.Primitives
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(EditorDocumentViewPresenter), new FrameworkPropertyMetadata(typeof(EditorDocumentViewPresenter)));
 
 			// Note: We prevent the default style from creating a FocusVisual
-			Style urelStyle = new Style();
-			urelStyle.Seal();
-			FocusVisualStyleProperty.OverrideMetadata(typeof(EditorDocumentViewPresenter), new FrameworkPropertyMetadata(urelStyle));
+			Style focusVisualStyle = new Style();
+			focusVisualStyle.Seal();
+			FocusVisualStyleProperty.OverrideMetadata(typeof(EditorDocumentViewPresenter), new FrameworkPropertyMetadata(focusVisualStyle));
 		}
 
 		#region Member Variables
@@ -618,12 +618,12 @@ namespace Infragistics.Controls.Editors.Primitives
 
         void IImeEditor.DeleteRange(int start, int length)
         {
-            EditorDocumentView docViewPrivate = this.DocumentView as EditorDocumentView;
-            TextDocument document = docViewPrivate.Document;
+            EditorDocumentView docView = this.DocumentView as EditorDocumentView;
+            TextDocument document = docView.Document;
 
             var caret = this.SyntaxEditor.Caret;
 
-            SyntaxEditorUtilities.ReplaceTextHelper(docViewPrivate, document, 
+            SyntaxEditorUtilities.ReplaceTextHelper(docView, document, 
 				caret.SnapshotPoint, "", start, length);
 
             ImeDebugHelpers.WriteImeDebugMessage("@@@@   IImeEditor.DeleteRange Start= '" + start.ToString() + "', Length='" + length.ToString() + "'", ((IImeEditor)this).DebugId);
@@ -651,16 +651,16 @@ namespace Infragistics.Controls.Editors.Primitives
 			var exclusionRect = new Rect(new Size(100d, 30d));
 			var compStart = SyntaxEditorUtilities.EnsureSnapshotPointIsValid(new SnapshotPoint(snapshot, compositionStartOffset));
 			var compEnd = SyntaxEditorUtilities.EnsureSnapshotPointIsValid(new SnapshotPoint(snapshot, compositionEndOffset));
-			var startLor = compStart.GetTextLocation();
-			var endLor = compEnd.GetTextLocation();
-			var startLine = view.ViewLineFromLineIndex(startLor.Line);
-			var endLine = view.ViewLineFromLineIndex(endLor.Line);
+			var startLocation = compStart.GetTextLocation();
+			var endLocation = compEnd.GetTextLocation();
+			var startLine = view.ViewLineFromLineIndex(startLocation.Line);
+			var endLine = view.ViewLineFromLineIndex(endLocation.Line);
 
 			if (startLine == null || endLine == null )
 				return exclusionRect;
 
-			var topLeft = view.ViewPointFromTextAreaPoint(startLine.PointFromCharacterIndex(startLor.Character));
-			var bottomRight = view.ViewPointFromTextAreaPoint(endLine.PointFromCharacterIndex(endLor.Character));
+			var topLeft = view.ViewPointFromTextAreaPoint(startLine.PointFromCharacterIndex(startLocation.Character));
+			var bottomRight = view.ViewPointFromTextAreaPoint(endLine.PointFromCharacterIndex(endLocation.Character));
 			bottomRight.Y += endLine.Bounds.Height;
 
 			topLeft.X = Math.Max(0, topLeft.X - view.HorizontalLineOffset);
@@ -674,14 +674,14 @@ namespace Infragistics.Controls.Editors.Primitives
 
 		void IImeEditor.InsertText(int offset, string text, bool advanceCaret, ImeClauseAdornmentStyle adornmentStyle)
         {
-			EditorDocumentView docViewPrivate = this.DocumentView as EditorDocumentView;
-            TextDocument document = docViewPrivate.Document;
+			EditorDocumentView docView = this.DocumentView as EditorDocumentView;
+            TextDocument document = docView.Document;
 
             // Since we handle DeleteRange separately, we should not try and replace selected text here - we should insert at the offset.
-            if(offset == (int)docViewPrivate.SelectionManager.SelectionStart)
-                docViewPrivate.KeyboardHandler.OnTextInput(text);
+            if(offset == (int)docView.SelectionManager.SelectionStart)
+                docView.KeyboardHandler.OnTextInput(text);
             else
-               SyntaxEditorUtilities.InsertTextHelper(docViewPrivate, document,
+               SyntaxEditorUtilities.InsertTextHelper(docView, document,
 				   new SnapshotPoint(document.CurrentSnapshot, offset), text, offset);
 
             ImeDebugHelpers.WriteImeDebugMessage("@@@@   IImeEditor.InsertText Offset= '" + offset.ToString() + "', Text='" + text + ", Style: '" + System.Enum.GetName(typeof(ImeClauseAdornmentStyle), adornmentStyle) + "', AdvanceCaret='" + advanceCaret.ToString() + "'", ((IImeEditor)this).DebugId);
@@ -693,9 +693,9 @@ namespace Infragistics.Controls.Editors.Primitives
 
         void IImeEditor.OnCompositionStarting()
         {
-			EditorDocumentView docViewPrivate = this.DocumentView as EditorDocumentView;
-            TextDocument document = docViewPrivate.Document;
-			_currentCompositionTransaction = new EditorUndoTransaction(document, docViewPrivate); 
+			EditorDocumentView docView = this.DocumentView as EditorDocumentView;
+            TextDocument document = docView.Document;
+			_currentCompositionTransaction = new EditorUndoTransaction(document, docView); 
             ImeDebugHelpers.WriteImeDebugMessage("@@@@   IImeEditor.OnCompositionStarting - Starting Transaction'", ((IImeEditor)this).DebugId);
 
             document.UndoManager.StartTransaction(_currentCompositionTransaction);

@@ -33,8 +33,8 @@ namespace Infragistics.Controls.Editors.Primitives
 			DefaultStyleKeyProperty.OverrideMetadata(typeof(LineNumberMarginPresenter), new FrameworkPropertyMetadata(typeof(LineNumberMarginPresenter)));
         }
 
-		internal LineNumberMarginPresenter(DocumentViewBase documentView, MarginBase Margin)
-			: base(documentView, Margin)
+		internal LineNumberMarginPresenter(DocumentViewBase documentView, MarginBase margin)
+			: base(documentView, margin)
 		{
 			this.DocumentView.LayoutChanged += new EventHandler<DocumentViewLayoutChangedEventArgs>(DocumentView_LayoutChanged); 
 		} 

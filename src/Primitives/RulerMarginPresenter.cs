@@ -154,9 +154,9 @@ namespace Infragistics.Controls.Editors.Primitives
             if (value1 == value2)
                 return true;
 
-            double num = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 2.2204460492503131E-16;
-            double num2 = value1 - value2;
-            return ((-num < num2) && (num > num2));
+            double epsilon = (Math.Abs(value1) + Math.Abs(value2) + 10.0) * 2.2204460492503131E-16;
+            double delta = value1 - value2;
+            return ((-epsilon < delta) && (epsilon > delta));
         }
         #endregion //AreClose
 

@@ -137,8 +137,8 @@ namespace Infragistics.Controls.Editors.Primitives
 				return SyntaxEditorUtilities.GetNonNanSize( availableSize, new Size( 0, 0 ) );
 			}
 
-			XamSyntaxEditor SyntaxEditor = this.SyntaxEditor;
-			ObservableCollection<DocumentViewBase> views = SyntaxEditor.Views;
+			XamSyntaxEditor editor = this.SyntaxEditor;
+			ObservableCollection<DocumentViewBase> views = editor.Views;
 
 			if ( views.Count < 1 )
 				return base.MeasureOverride( SyntaxEditorUtilities.GetNonNanSize( availableSize, new Size( 0, 0 ) ) );
@@ -154,7 +154,7 @@ namespace Infragistics.Controls.Editors.Primitives
 				totalDesiredWidth = views[0].Presenter.DesiredSize.Width;
 				totalDesiredHeight = views[0].Presenter.DesiredSize.Height;
 			}
-			else if ( SyntaxEditor.IsSplitVertically )
+			else if ( editor.IsSplitVertically )
 			{
 				// Reserve the width of the splitter
 				_verticalSplitter.Measure( new Size( availableSize.Width, 1 ) );
