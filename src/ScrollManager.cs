@@ -258,10 +258,10 @@ namespace Infragistics.Controls.Editors
 				else
 				{
 					verticalScrollBar.SmallChange = 1.0;
-					verticalScrollBar.LargeChange = (double)documentView.VisibleLines.ComputedMaxNumberOfVisibleLines;
+					verticalScrollBar.LargeChange = documentView.VisibleLines.ComputedMaxNumberOfVisibleLines;
 					verticalScrollBar.Minimum = 0.0;
-					verticalScrollBar.Maximum = (double)documentView.CurrentSnapshot.LineCount - 1;
-					verticalScrollBar.ViewportSize = (double)documentView.VisibleLines.ComputedMaxNumberOfVisibleLines;
+					verticalScrollBar.Maximum = documentView.CurrentSnapshot.LineCount - 1;
+					verticalScrollBar.ViewportSize = documentView.VisibleLines.ComputedMaxNumberOfVisibleLines;
 				}
 			}
 		}
