@@ -625,8 +625,6 @@ namespace Infragistics.Controls.Editors
 
 		private static void OnLinesPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			// the line number margin's appearance is built from several of these properties
-			((XamSyntaxEditor)d)._lineNumberMarginAppearance = null;
 			((XamSyntaxEditor)d).InvalidateViewLines();
 		}
 
